@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SAObjectWeapon : SAObject
+{
+    #region MonoBehaviour
+
+    #endregion MonoBehaviour
+}
