@@ -160,6 +160,25 @@ public class GCryptValueDouble : GICryptValue<double>
     }
 }
 
+public class GCryptValueBool : GICryptValue<bool>
+{
+    public GCryptValueBool() {}
+
+    public override bool get()
+    {
+        bool value = System.BitConverter.ToBoolean(_Decrypt(), 0);
+        _Reset();
+        return value;
+    }
+
+    public override void set(bool value)
+    {
+        byte[] bytes = System.BitConverter.GetBytes(value);
+        m_szKey = (byte)UnityEngine.Random.Range(1,256);
+        _Encrypt(bytes);
+    }
+}
+
 public class GCryptValueString : GICryptValue<string>
 {
     public GCryptValueString() {}

@@ -87,6 +87,12 @@ public class SAWeb
     }
   }
 
+  // For the callers that pass their ack with ref.
+  public static E_RESPONSE Response<T>(HTTPRequest req, HTTPResponse resp, ref T result, bool byRef = true) where T:AckBase
+  {
+    return Response(req, resp, out result);
+  }
+
   public static E_RESPONSE Response<T>(HTTPRequest req, HTTPResponse resp, out T result) where T:AckBase
   {
     result = null;

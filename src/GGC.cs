@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public static class GGC
+{
+	public static void gc()
+	{
+		Resources.UnloadUnusedAssets();
+		System.GC.Collect();
+	}
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class GQueue<T> : Queue<T>
+{
+	public GQueue() {}
+}

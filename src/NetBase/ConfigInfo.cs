@@ -1,0 +1,14 @@
+namespace NetBase
+{
+	public class ConfigInfo
+	{
+		public class Req : ReqBase
+		{
+		}
+
+		public class Ack : AckBase
+		{
+			public Config Info;
+		}
+	}
+}

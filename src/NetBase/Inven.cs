@@ -1,0 +1,8 @@
+namespace NetBase
+{
+	public class Inven
+	{
+		public int Lv;
+		public int Cnt;
+	}
+}

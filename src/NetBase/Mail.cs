@@ -1,0 +1,9 @@
+namespace NetBase
+{
+	public class Mail
+	{
+		public int Id;
+		public Item Item;
+		public string Tm;
+	}
+}

@@ -1,0 +1,100 @@
+using UnityEngine;
+
+/// <summary>
+/// Info block of the selected character, weapon or costume on the management screens: its level
+/// (or "not owned") and the pieces collected toward the next level. UpdateButtonState greys what
+/// cannot be done: the level-up button until enough pieces are in, and for a costume the equip
+/// mark shows the worn one.
+/// </summary>
+public class SAUIManagementInfo : GUIBase
+{
+	public UILocalize uiLocalizeLevel;
+	public UILabel uiLabelLevel;
+	public UILabel uiLabelPiece;
+	public UISprite uiSpriteButtonLevelUp;
+	public GameObject goEquip;
+
+	private GCryptValue<int> m_cvID;
+
+	public SACSVArenaUnlock.E_TYPE type { get; set; }
+
+	public int id
+	{
+		get { return m_cvID.value; }
+		set
+		{
+			m_cvID.value = value;
+
+			int nLevel = _GetLevel();
+			if (0 == nLevel)
+			{
+				uiLocalizeLevel.enabled = true;
+				uiLocalizeLevel.setKey = "TEXT_DO_NOT_HAVE_ITEM";
+			}
+			else
+			{
+				uiLocalizeLevel.enabled = false;
+				uiLabelLevel.text = string.Format("Lv.{0}", nLevel);
+			}
+
+			int nMax = _GetPieceMax();
+			uiLabelPiece.text = 0 == nMax ? string.Format("{0} / MAX", _GetPiece()) : string.Format("{0} / {1}", _GetPiece(), nMax);
+
+			UpdateButtonState();
+		}
+	}
+
+	public void UpdateButtonState()
+	{
+		int nMax = _GetPieceMax();
+		uiSpriteButtonLevelUp.grayscale = (0 < nMax && nMax <= _GetPiece()) ? 0f : 1f;
+
+		if (SACSVArenaUnlock.E_TYPE.Costume == type)
+		{
+			int nCharID = GSingletonMono<GUIManager>.Inst.Get<SAUIManagementList>().selectCharID;
+			goEquip.SetActive(GSingletonMono<SAUserManager>.Inst.GetSelectCostume(nCharID) == id);
+		}
+		else
+		{
+			goEquip.SetActive(false);
+		}
+	}
+
+	private int _GetLevel()
+	{
+		SAUserManager user = GSingletonMono<SAUserManager>.Inst;
+		switch (type)
+		{
+			case SACSVArenaUnlock.E_TYPE.Character: return user.GetCharLevel(id);
+			case SACSVArenaUnlock.E_TYPE.Weapon: return user.GetWeaponLevel(id);
+			// The default costume (0) is always worn.
+			case SACSVArenaUnlock.E_TYPE.Costume: return 0 == id ? 1 : user.GetCostumeLevel(id);
+		}
+		return 0;
+	}
+
+	private int _GetPiece()
+	{
+		SAUserManager user = GSingletonMono<SAUserManager>.Inst;
+		switch (type)
+		{
+			case SACSVArenaUnlock.E_TYPE.Character: return user.GetCharPieceAmount(id);
+			case SACSVArenaUnlock.E_TYPE.Weapon: return user.GetWeaponPieceAmount(id);
+			case SACSVArenaUnlock.E_TYPE.Costume: return user.GetCostumePieceAmount(id);
+		}
+		return 0;
+	}
+
+	/// <summary> Pieces the next level needs; 0 at the last level (and for the default costume). </summary>
+	private int _GetPieceMax()
+	{
+		int nLevel = Mathf.Max(_GetLevel(), 1);
+		switch (type)
+		{
+			case SACSVArenaUnlock.E_TYPE.Character: return GSingleton<SACSVManager>.Inst.characterLevel.GetData(id, nLevel).pieceAmount.value;
+			case SACSVArenaUnlock.E_TYPE.Weapon: return GSingleton<SACSVManager>.Inst.weaponLevel.GetData(id, nLevel).pieceAmount.value;
+			case SACSVArenaUnlock.E_TYPE.Costume: return 0 == id ? 0 : GSingleton<SACSVManager>.Inst.costumeLevel.GetData(id, _GetLevel()).pieceAmount.value;
+		}
+		return 0;
+	}
+}

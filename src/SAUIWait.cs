@@ -1,0 +1,12 @@
+/// <summary>
+/// Spinner shown above everything while a request is waiting for its answer.
+/// </summary>
+public class SAUIWait : GUIBase
+{
+	public override void Awake()
+	{
+		base.Awake();
+
+		parent = GSingletonMono<SAUIManager>.Inst.tmTop;
+	}
+}

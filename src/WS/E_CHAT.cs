@@ -1,0 +1,10 @@
+namespace WS
+{
+	public enum E_CHAT
+	{
+		Normal,
+		Whisper,
+		Announce,
+		Item,
+	}
+}

@@ -1,0 +1,9 @@
+namespace WS
+{
+	public enum E_MY_STATUS
+	{
+		Lobby,
+		Party,
+		InGame,
+	}
+}

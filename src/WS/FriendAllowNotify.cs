@@ -1,0 +1,10 @@
+namespace WS
+{
+	public class FriendAllowNotify
+	{
+		public class Ack : PacketAck
+		{
+			public string FriendUid;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace WS
+{
+	public class FriendDeleteNotify
+	{
+		public class Ack : PacketAck
+		{
+			public string FriendUid;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace WS
+{
+	public class PartyDataNotify
+	{
+		public class Ack : PacketAck
+		{
+			public string[] Members;
+		}
+	}
+}

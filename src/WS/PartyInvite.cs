@@ -1,0 +1,11 @@
+namespace WS
+{
+	public class PartyInvite
+	{
+		public class Req : PacketReq
+		{
+			public string ReqUid;
+			public int MapId;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace WS
+{
+	public class PartyInviteAccept
+	{
+		public class Req : PacketReq
+		{
+			public string ReqUid;
+		}
+	}
+}

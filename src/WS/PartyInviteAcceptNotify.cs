@@ -1,0 +1,10 @@
+namespace WS
+{
+	public class PartyInviteAcceptNotify
+	{
+		public class Ack : PacketAck
+		{
+			public string ReqUid;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace WS
+{
+	public class PartyInviteReject
+	{
+		public class Req : PacketReq
+		{
+			public string ReqUid;
+		}
+	}
+}

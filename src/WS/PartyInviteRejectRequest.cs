@@ -1,0 +1,10 @@
+namespace WS
+{
+	public class PartyInviteRejectRequest
+	{
+		public class Ack : PacketAck
+		{
+			public string ReqUid;
+		}
+	}
+}

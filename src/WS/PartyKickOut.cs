@@ -1,0 +1,10 @@
+namespace WS
+{
+	public class PartyKickOut
+	{
+		public class Req : PacketReq
+		{
+			public string ReqUid;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace WS
+{
+	public class PartyOut
+	{
+		public class Req : PacketReq
+		{
+			public string[] Members;
+		}
+	}
+}

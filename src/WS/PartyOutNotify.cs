@@ -1,0 +1,10 @@
+namespace WS
+{
+	public class PartyOutNotify
+	{
+		public class Ack : PacketAck
+		{
+			public string ReqUid;
+		}
+	}
+}

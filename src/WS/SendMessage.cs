@@ -1,0 +1,11 @@
+namespace WS
+{
+	public class SendMessage
+	{
+		public class Req : PacketReq
+		{
+			public string Nick;
+			public string Msg;
+		}
+	}
+}

@@ -1,0 +1,35 @@
+// Stand-in for the game's servers: the console start. Ports: argument 1 or GAME_SERVER_PORT (web,
+// default 5080), argument 2 or GAME_SOCKET_PORT (websocket, default 3301).
+using System;
+using System.Threading;
+
+namespace GameServerStandIn
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			int httpPort = _Port(args, 0, "GAME_SERVER_PORT", 5080);
+			int socketPort = _Port(args, 1, "GAME_SOCKET_PORT", 3301);
+			GameServer server = GameServer.Start(httpPort, socketPort);
+			Console.WriteLine("server: web {0}, websocket ws://127.0.0.1:{1}/ws", server.Url, socketPort);
+
+			ManualResetEventSlim quit = new ManualResetEventSlim();
+			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; quit.Set(); };
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => quit.Set();
+			quit.Wait();
+			server.Stop();
+			return 0;
+		}
+
+		private static int _Port(string[] args, int index, string env, int defaultPort)
+		{
+			int port;
+			if (index < args.Length && int.TryParse(args[index], out port))
+				return port;
+			if (int.TryParse(Environment.GetEnvironmentVariable(env), out port))
+				return port;
+			return defaultPort;
+		}
+	}
+}
