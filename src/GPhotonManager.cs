@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using ExitGames.Client.Photon;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 // 포톤 접속, 방, 동기화 객체 관리
 public class GPhotonManager : GSingletonPun<GPhotonManager>
@@ -23,6 +24,7 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
 	public Action<bool, Dictionary<string, object>> callbackCustomAuthentication;
 	public Action<string, string> callbackChangeIPAddr;
 	public Action<byte, object, int> callbackRaiseEvent;
+	public Action<bool, PhotonPlayer> callbackPlayerConnect;
 
 	private Transform m_tmCache;
 	private string m_strVersion = string.Empty;
@@ -283,6 +285,11 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
 	}
 
 	public override void OnConnectedToMaster()
+	{
+		_OnConnected();
+	}
+
+	public override void OnJoinedLobby()
 	{
 		_OnConnected();
 	}
@@ -566,6 +573,10 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
 		{
 			objMyPlayer.SendRPCRoomData(newPlayer.ID);
 		}
+		if (null != callbackPlayerConnect)
+		{
+			callbackPlayerConnect(true, newPlayer);
+		}
 	}
 
 	public override void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
@@ -573,6 +584,10 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
 		if (false == otherPlayer.IsInactive)
 		{
 			m_hashPhotonObject.Remove(otherPlayer.ID);
+		}
+		if (null != callbackPlayerConnect)
+		{
+			callbackPlayerConnect(false, otherPlayer);
 		}
 	}
 

@@ -420,7 +420,7 @@ public class SABuffManager : MonoBehaviour
 	}
 
 	//------------------------------------------------------
-	public bool Add(int id, int itemID)
+	public bool Add(int id, int itemID = 0)
 	{
 		if (0 == id)
 		{
@@ -1124,11 +1124,14 @@ public class SAActon
 
 		Delay,
 
+		KillWithDevil,
+		InGameEntered,
+
 		Total,
 	}
 
 	//--------------------------------------------------
-	public static void Log(E_TYPE type, int id, int value)
+	public static void Log(E_TYPE type, int id = 0, int value = 0)
 	{
 		GSingletonMono<SATutorialManager>.Inst.UpdateTerms(type, id, value);
 	}

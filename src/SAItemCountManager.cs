@@ -10,7 +10,8 @@ public sealed class SAItemCountManager : GSingletonMono<SAItemCountManager>
 	/// NewCostume, Char, Costume and Weapon are single bits, and Total is all four of them (15).
 	/// </summary>
 	[FlagsAttribute] public enum E_FLAG : byte { None = 0, NewCostume = 1<<0, Char = 1<<1, Costume = 1<<2, Weapon = 1<<3,
-													Shop = 22, Friend = 50, Total = NewCostume | Char | Costume | Weapon,}
+													Shop = 22, Friend = 50, Total = NewCostume | Char | Costume | Weapon,
+													Piece = 1<<4, CompShop = 1<<5, CompTutorial = 1<<6, CompShopBG = 1<<7,}
 						/// <summary>
 						/// Filled once by allFlag on first use and shared after that.
 						/// </summary>

@@ -28,7 +28,28 @@ public class SAObject : MonoBehaviour
         Box,
         BoxOpen,
         Total,
+
+        COLLOSION_CHARACTER = Ray_WallObject,
+        COLLOSION_MAP = Ray_Wall,
+        FOREST = Ray_Forest,
+        PLAYER = Character,
+        PLAYER_COLLISION_OBJECT = Object,
     };
+    public enum			E_LAYER
+    {
+        Search = E_LAYER_MASK.Ray_WallObject,
+        AI = E_LAYER_MASK.Ray_Character,
+        Forest = E_LAYER_MASK.Ray_Forest,
+        Player = E_LAYER_MASK.Character,
+        UI = E_LAYER_MASK.UI,
+        UITop = E_LAYER_MASK.UITop,
+        UI_Render = E_LAYER_MASK.UITop,
+        GUI_3D_BASE = E_LAYER_MASK.UI,
+        GUI_3D_OBJECT3 = E_LAYER_MASK.Object,
+    };
+    public enum			E_WEAPON_POS { Left, Right, Total };
+    public const string	CHAR_PARAM_END = "End";
+    public const string	CHAR_PARAM_SKILLEND = "SkillEnd";
     public enum			E_OBJECT
     {
         Player,
@@ -40,6 +61,10 @@ public class SAObject : MonoBehaviour
         Rocket,
         Practice,
         Total,
+
+        Me = Player,
+        Devil = Monster,
+        NONE = -1,
     };
     public enum E_COLLISION
     {
@@ -48,6 +73,8 @@ public class SAObject : MonoBehaviour
         Object,
         Character,
         Total,
+
+        NOT = None,
     };
     [System.Serializable]
     public struct S_Index
@@ -1189,7 +1216,7 @@ public class SAObject : MonoBehaviour
         return false;
     }
 
-    public virtual void					SetHeal(E_OBJECT sendType, int sendIndex, int charID, int skillID, int buffID, int costumeBuffID, int heal, int seq, bool sendRPC, int timestamp)
+    public virtual void					SetHeal(E_OBJECT sendType, int sendIndex, int charID, int skillID, int buffID, int costumeBuffID, int heal, int seq, bool sendRPC, int timestamp = 0)
     {
         // A dead object (hp 0) cannot be healed. The result is capped at maxHP, so with the base
         // maxHP of 0 a heal leaves hp at 0.
@@ -1213,7 +1240,7 @@ public class SAObject : MonoBehaviour
         }
     }
 
-    public virtual bool					SetDamage(E_OBJECT sendType, int sendIndex, int charID, int skillID, int buffID, int costumeBuffID, int damage, int seq, bool sendRPC, int timestamp, bool Invincibility, int shieldResult)
+    public virtual bool					SetDamage(E_OBJECT sendType, int sendIndex, int charID, int skillID, int buffID, int costumeBuffID, int damage, int seq, bool sendRPC, int timestamp = 0, bool Invincibility = false, int shieldResult = 0)
     {
         if (0 == damage)
         {
@@ -1288,7 +1315,7 @@ public class SAObject : MonoBehaviour
         m_coroutineDamage = null;
     }
 
-    public virtual bool					SetTargetPos(int timestamp, Vector3 target, float duration, float maxHeight, int priority)
+    public virtual bool					SetTargetPos(int timestamp, Vector3 target, float duration, float maxHeight = 0.0f, int priority = 0)
     {
         return false;
     }
@@ -1553,7 +1580,7 @@ public class SAObject : MonoBehaviour
 
     //--------------------------------------------------------------------------------------------
 
-    public void							SetEmotion(string trigger, bool loop, bool update)
+    public void							SetEmotion(string trigger, bool loop = false, bool update = false)
     {
         // update = true stops a running emotion and restores the controller before the new one
         // starts. That path also runs when the trigger is empty.

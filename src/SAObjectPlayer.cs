@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using E_BUFF_TYPE = SACSVBuff.E_TYPE;
 
 public class SAObjectPlayer : SAObject
 {
@@ -763,7 +764,7 @@ public class SAObjectPlayer : SAObject
         }
     }
 
-    public override bool                    SetTargetPos(int timestamp, Vector3 target, float duration, float maxHeight, int priority)
+    public override bool                    SetTargetPos(int timestamp, Vector3 target, float duration, float maxHeight = 0f, int priority = 0)
     {
         if (null != this.objSync)
         {
@@ -1505,7 +1506,7 @@ public class SAObjectPlayer : SAObject
             SACSVSkillLevel.S_Data csvSkillLevel    = GSingleton<SACSVManager>.Inst.skillLevel.GetData(skillID, 1);
             // A skill that fires a bullet is refused until the weapon's bullet object is back in
             // the Ready state. Bullet use is read from level 1 data only.
-            if (0 != csvSkillLevel.bulletID.value && E_STATE.Ready != (E_STATE)objWeaponBullet.state)
+            if (0 != csvSkillLevel.bulletID.value && SAObjectWeaponBullet.E_STATE.Idle != objWeaponBullet.state)
             {
                 return false;
             }

@@ -14,8 +14,10 @@ public class SAProperties
         None,
         MatchSettingEnter,
         RoomUpdateTime,
+        MatchSettingStart,
 
-        Total
+        Total,
+        Home = None,
     }
 
     public const string UserLevel = "UL";

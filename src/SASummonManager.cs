@@ -103,7 +103,7 @@ public class SASummonManager
             allocIndex = Mathf.Max(allocIndex, stData.index);
         }
     }
-    public SAObjectSummon Add(SAObject.E_OBJECT sendType, int senderID, int id, Vector3 pos, Quaternion rot, int charID, int skillID, int damage, int heal, int costumeBuffID)
+    public SAObjectSummon Add(SAObject.E_OBJECT sendType, int senderID, int id, Vector3 pos, Quaternion rot, int charID, int skillID, int damage, int heal = 0, int costumeBuffID = 0)
     {
         return Add(nextAllocIndex, sendType, senderID, id, pos, rot, charID, skillID, damage, heal, costumeBuffID, GSingletonPun<GPhotonManager>.Inst.timeStamp);
     }

@@ -78,10 +78,10 @@ public class SAUISimpleBoxInfo : GUIBase
 
         // The model is visible only while the entry sits on the UI layer, where it is moved to
         // UI_Render. On any other layer it is hidden but kept.
-        if (SAObject.layerMask[(int)E_LAYER.UI] == layer)
+        if (SAObject.layerMask[(int)SAObject.E_LAYER.UI] == layer)
         {
             m_objBoxUI.gameObject.SetActive(true);
-            GLayer.SetLayer(m_objBoxUI.gameObject, SAObject.layerMask[(int)E_LAYER.UI_Render]);
+            GLayer.SetLayer(m_objBoxUI.gameObject, SAObject.layerMask[(int)SAObject.E_LAYER.UI_Render]);
         }
         else
             m_objBoxUI.gameObject.SetActive(false);

@@ -390,7 +390,7 @@ public class SAUserManager : GSingletonMono<SAUserManager>
 	/// Returns null for a slot outside 0-3. The completion notification is scheduled only while the
 	/// box is still counting down.
 	/// </summary>
-	public SAUserManager.S_Box AddBox(int slot, int arenaGrade, int boxGrade, bool isUse, System.DateTime dtOpenTime, bool update)
+	public SAUserManager.S_Box AddBox(int slot, int arenaGrade, int boxGrade, bool isUse, System.DateTime dtOpenTime, bool update = false)
 	{
 		if (0 > slot || m_boxSlot.Length <= slot)
 			return null;

@@ -36,15 +36,12 @@ public class EventDelegate
 	public MonoBehaviour target;
 	public string methodName;
 	public Parameter[] parameters;
-	public bool oneShot;
 
 	[NonSerialized] Callback m_callback;
 
 	public EventDelegate() { }
 	public EventDelegate(Callback call) { m_callback = call; }
 	public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
-
-	public bool isValid { get { return m_callback != null || target != null && !string.IsNullOrEmpty(methodName); } }
 
 	public bool Execute()
 	{
@@ -100,18 +97,8 @@ public class EventDelegate
 			EventDelegate d = list[i];
 			if (d == null) { ++i; continue; }
 			d.Execute();
-			if (i >= list.Count || list[i] != d) continue;
-			if (d.oneShot) list.RemoveAt(i);
-			else ++i;
+			if (i < list.Count && list[i] == d) ++i;
 		}
-	}
-
-	public static bool IsValid(List<EventDelegate> list)
-	{
-		if (list != null)
-			foreach (EventDelegate d in list)
-				if (d != null && d.isValid) return true;
-		return false;
 	}
 
 	public static EventDelegate Set(List<EventDelegate> list, Callback callback)
@@ -127,35 +114,21 @@ public class EventDelegate
 		list.Add(del);
 	}
 
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null) return null;
 		foreach (EventDelegate d in list)
 			if (d != null && d.m_callback == callback) return d;
-		var nd = new EventDelegate(callback) { oneShot = oneShot };
+		var nd = new EventDelegate(callback);
 		list.Add(nd);
 		return nd;
 	}
-	public static void Add(List<EventDelegate> list, EventDelegate ev) { Add(list, ev, ev.oneShot); }
-	public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)
+	public static void Add(List<EventDelegate> list, EventDelegate ev)
 	{
 		if (list == null || ev == null) return;
 		foreach (EventDelegate d in list)
 			if (d != null && d.Equals(ev)) return;
-		ev.oneShot = oneShot;
 		list.Add(ev);
-	}
-
-	public static bool Remove(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return false;
-		return list.RemoveAll(d => d != null && d.m_callback == callback) > 0;
-	}
-	public static bool Remove(List<EventDelegate> list, EventDelegate ev)
-	{
-		if (list == null) return false;
-		return list.RemoveAll(d => d != null && d.Equals(ev)) > 0;
 	}
 
 	public override bool Equals(object obj)

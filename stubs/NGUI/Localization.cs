@@ -17,8 +17,6 @@ public static class Localization
 		set { s_path = value ?? ""; s_table = null; }
 	}
 
-	public static string[] knownLanguages { get { Load(); return s_languages; } }
-
 	/// <summary> The language texts answer in; kept in PlayerPrefs "Language", and setting it re-localizes what is shown. </summary>
 	public static string language
 	{

@@ -7,9 +7,7 @@ public class UIProgressBar : MonoBehaviour
 	public static UIProgressBar current;
 
 	[SerializeField] UIWidget mFG;
-	public UIWidget backgroundWidget;
 	[SerializeField] float mValue = 1f;
-	public int numberOfSteps;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	/// <summary> The filled part; a bar always has one, so a blank bar gets a plain sprite child. </summary>
@@ -31,7 +29,7 @@ public class UIProgressBar : MonoBehaviour
 
 	public float value
 	{
-		get { return numberOfSteps > 1 ? Mathf.Round(mValue * (numberOfSteps - 1)) / (numberOfSteps - 1) : mValue; }
+		get { return mValue; }
 		set
 		{
 			float v = Mathf.Clamp01(value);
@@ -49,17 +47,13 @@ public class UIProgressBar : MonoBehaviour
 	public float alpha
 	{
 		get { return foregroundWidget.alpha; }
-		set
-		{
-			foregroundWidget.alpha = value;
-			if (backgroundWidget != null) backgroundWidget.alpha = value;
-		}
+		set { foregroundWidget.alpha = value; }
 	}
 }
 
 public class UIToggle : MonoBehaviour
 {
-	public static List<UIToggle> list = new List<UIToggle>();
+	static readonly List<UIToggle> s_list = new List<UIToggle>();
 	public static UIToggle current;
 
 	public int group;
@@ -76,12 +70,12 @@ public class UIToggle : MonoBehaviour
 		if (m_init) return;
 		m_init = true;
 		m_active = startsActive;
-		list.Add(this);
+		s_list.Add(this);
 		if (activeSprite != null) activeSprite.alpha = m_active ? 1f : 0f;
 	}
 
 	void Awake() { Init(); }
-	void OnDestroy() { list.Remove(this); }
+	void OnDestroy() { s_list.Remove(this); }
 
 	/// <summary> Setting it notifies; a toggle in a group can't be turned off this way unless optionCanBeNone. </summary>
 	public bool value
@@ -100,7 +94,7 @@ public class UIToggle : MonoBehaviour
 		Init();
 		if (m_active == state) return;
 		if (state && group != 0)
-			foreach (UIToggle t in list.ToArray())
+			foreach (UIToggle t in s_list.ToArray())
 				if (t != this && t != null && t.group == group && t.m_active) t.Set(false, notify);
 		m_active = state;
 		if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
@@ -200,7 +194,6 @@ public class UIButton : MonoBehaviour
 {
 	public static UIButton current;
 
-	public GameObject tweenTarget;
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	public bool isEnabled { get { return enabled; } set { enabled = value; } }
@@ -216,7 +209,6 @@ public class UIButton : MonoBehaviour
 
 public class UIButtonScale : MonoBehaviour
 {
-	public Transform tweenTarget;
 	public Vector3 hover = new Vector3(1.1f, 1.1f, 1.1f);
 	public Vector3 pressed = new Vector3(1.05f, 1.05f, 1.05f);
 	public float duration = 0.2f;

@@ -7,21 +7,17 @@ public class UIPanel : UIRect
 {
 	public enum Clipping { None, TextureMask, SoftClip, ConstrainButDontClip }
 
-	public static List<UIPanel> list = new List<UIPanel>();
-
 	[SerializeField] float mAlpha = 1f;
 	[SerializeField] int mDepth;
 	[SerializeField] Clipping mClipping = Clipping.None;
 	[SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
 	[SerializeField] Vector2 mClipOffset = Vector2.zero;
-	[SerializeField] Vector2 mClipSoftness = new Vector2(4f, 4f);
 
 	public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
 	public int depth { get { return mDepth; } set { mDepth = value; } }
 	public Clipping clipping { get { return mClipping; } set { mClipping = value; } }
 	public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
 	public Vector2 clipOffset { get { return mClipOffset; } set { mClipOffset = value; } }
-	public Vector2 clipSoftness { get { return mClipSoftness; } set { mClipSoftness = value; } }
 
 	/// <summary> The clip region's size when clipping, else the screen's. </summary>
 	public Vector2 GetViewSize()
@@ -29,16 +25,12 @@ public class UIPanel : UIRect
 		if (mClipping != Clipping.None) return new Vector2(mClipRange.z, mClipRange.w);
 		return new Vector2(Screen.width, Screen.height);
 	}
-
-	void OnEnable() { list.Add(this); }
-	void OnDisable() { list.Remove(this); }
 }
 
 public class UIRoot : MonoBehaviour
 {
 	public static List<UIRoot> list = new List<UIRoot>();
 
-	public int manualWidth = 1280;
 	public int manualHeight = 720;
 
 	public int activeHeight { get { return manualHeight; } }
@@ -80,14 +72,6 @@ public class UIScrollView : MonoBehaviour
 	}
 
 	public void StopMove() { }
-
-	/// <summary> Scrolls the content by relative, keeping the panel's clip offset with it. </summary>
-	public void MoveRelative(Vector3 relative)
-	{
-		transform.localPosition += relative;
-		UIPanel p = panel;
-		if (p != null) p.clipOffset -= new Vector2(relative.x, relative.y);
-	}
 }
 
 public class UIDragScrollView : MonoBehaviour
@@ -99,7 +83,6 @@ public class UIGrid : MonoBehaviour
 {
 	public enum Arrangement { Horizontal, Vertical, CellSnap }
 	public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
-	public delegate void OnReposition();
 
 	public Arrangement arrangement = Arrangement.Horizontal;
 	public Sorting sorting = Sorting.None;
@@ -108,7 +91,6 @@ public class UIGrid : MonoBehaviour
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool hideInactive = true;
-	public OnReposition onReposition;
 	public Comparison<Transform> onCustomSort;
 
 	bool m_reposition;
@@ -123,7 +105,7 @@ public class UIGrid : MonoBehaviour
 		if (m_reposition) Reposition();
 	}
 
-	public List<Transform> GetChildList()
+	List<Transform> GetChildList()
 	{
 		var list = new List<Transform>();
 		foreach (Transform t in transform)
@@ -181,6 +163,5 @@ public class UIGrid : MonoBehaviour
 				foreach (Transform t in list) t.localPosition += shift;
 			}
 		}
-		if (onReposition != null) onReposition();
 	}
 }

@@ -12,26 +12,19 @@ public abstract class UITweener : MonoBehaviour
 	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
 	public enum Style { Once, Loop, PingPong }
 
-	public static UITweener current;
-
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
 	public AnimationCurve animationCurve;
 	public bool ignoreTimeScale = true;
 	public float delay;
 	public float duration = 1f;
-	public int tweenGroup;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
-	public GameObject eventReceiver;
-	public string callWhenFinished;
 
 	bool m_started;
 	float m_startTime;
 	float m_factor;
 	float m_sign = 1f;
 
-	public float amountPerDelta { get { return m_sign * (duration > 0f ? 1f / duration : 1000f); } }
-	public float tweenFactor { get { return m_factor; } set { m_factor = Mathf.Clamp01(value); } }
 	public AnimationOrTween.Direction direction { get { return m_sign < 0f ? AnimationOrTween.Direction.Reverse : AnimationOrTween.Direction.Forward; } }
 
 	static float Now(bool unscaled) { return unscaled ? Time.unscaledTime : Time.time; }
@@ -46,7 +39,7 @@ public abstract class UITweener : MonoBehaviour
 		}
 		if (now < m_startTime) return;
 		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		m_factor += duration > 0f ? amountPerDelta * delta : m_sign;
+		m_factor += duration > 0f ? m_sign * delta / duration : m_sign;
 
 		if (style == Style.Loop)
 		{
@@ -65,22 +58,12 @@ public abstract class UITweener : MonoBehaviour
 			m_factor = Mathf.Clamp01(m_factor);
 			Sample(m_factor, true);
 			enabled = false;
-			Finished();
+			EventDelegate.Execute(onFinished);
 		}
 		else Sample(m_factor, false);
 	}
 
-	void Finished()
-	{
-		UITweener before = current;
-		current = this;
-		EventDelegate.Execute(onFinished);
-		if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
-			eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
-		current = before;
-	}
-
-	public void Sample(float factor, bool isFinished)
+	void Sample(float factor, bool isFinished)
 	{
 		float v = Mathf.Clamp01(factor);
 		switch (method)
@@ -97,7 +80,7 @@ public abstract class UITweener : MonoBehaviour
 
 	public void PlayForward() { Play(true); }
 	public void PlayReverse() { Play(false); }
-	public void Play(bool forward)
+	void Play(bool forward)
 	{
 		m_sign = forward ? 1f : -1f;
 		if (!enabled)
@@ -150,14 +133,6 @@ public class TweenAlpha : UITweener
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
 
-	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
-	{
-		TweenAlpha comp = Begin<TweenAlpha>(go, duration);
-		comp.from = comp.value;
-		comp.to = alpha;
-		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-		return comp;
-	}
 }
 
 public class TweenPosition : UITweener
@@ -174,14 +149,6 @@ public class TweenPosition : UITweener
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 
-	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
-	{
-		TweenPosition comp = Begin<TweenPosition>(go, duration);
-		comp.from = comp.value;
-		comp.to = pos;
-		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-		return comp;
-	}
 }
 
 public class TweenScale : UITweener
@@ -193,26 +160,15 @@ public class TweenScale : UITweener
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 
-	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
-	{
-		TweenScale comp = Begin<TweenScale>(go, duration);
-		comp.from = comp.value;
-		comp.to = scale;
-		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-		return comp;
-	}
 }
 
 /// <summary> Springs its object's position toward target each frame, then disables itself there. </summary>
 public class SpringPosition : MonoBehaviour
 {
-	public delegate void OnFinished();
-
 	public Vector3 target = Vector3.zero;
 	public float strength = 10f;
 	public bool worldSpace;
 	public bool ignoreTimeScale;
-	public OnFinished onFinished;
 
 	Vector3 position
 	{
@@ -228,18 +184,8 @@ public class SpringPosition : MonoBehaviour
 		{
 			position = target;
 			enabled = false;
-			if (onFinished != null) onFinished();
 		}
 		else position = p;
 	}
 
-	public static SpringPosition Begin(GameObject go, Vector3 pos, float strength)
-	{
-		SpringPosition sp = go.GetComponent<SpringPosition>() ?? go.AddComponent<SpringPosition>();
-		sp.target = pos;
-		sp.strength = strength;
-		sp.onFinished = null;
-		sp.enabled = true;
-		return sp;
-	}
 }

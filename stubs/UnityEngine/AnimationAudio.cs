@@ -79,22 +79,22 @@ namespace UnityEngine
 		int Key(string n) { int k = StringToHash(n); m_names[k] = n; return k; }
 		T Get<T>(int id) { object v; return m_params.TryGetValue(id, out v) && v is T t ? t : default(T); }
 
-		public void SetBool(string n, bool v) { m_params[Key(n)] = v; }
-		public void SetBool(int id, bool v) { m_params[id] = v; }
-		public bool GetBool(string n) { return Get<bool>(Key(n)); }
+		public void SetBool(string name, bool value) { m_params[Key(name)] = value; }
+		public void SetBool(int id, bool value) { m_params[id] = value; }
+		public bool GetBool(string name) { return Get<bool>(Key(name)); }
 		public bool GetBool(int id) { return Get<bool>(id); }
-		public void SetFloat(string n, float v) { m_params[Key(n)] = v; }
-		public void SetFloat(int id, float v) { m_params[id] = v; }
-		public void SetFloat(string n, float v, float dampTime, float deltaTime) { SetFloat(n, v); }
-		public float GetFloat(string n) { return Get<float>(Key(n)); }
+		public void SetFloat(string name, float value) { m_params[Key(name)] = value; }
+		public void SetFloat(int id, float value) { m_params[id] = value; }
+		public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
+		public float GetFloat(string name) { return Get<float>(Key(name)); }
 		public float GetFloat(int id) { return Get<float>(id); }
-		public void SetInteger(string n, int v) { m_params[Key(n)] = v; }
-		public void SetInteger(int id, int v) { m_params[id] = v; }
-		public int GetInteger(string n) { return Get<int>(Key(n)); }
+		public void SetInteger(string name, int value) { m_params[Key(name)] = value; }
+		public void SetInteger(int id, int value) { m_params[id] = value; }
+		public int GetInteger(string name) { return Get<int>(Key(name)); }
 		public int GetInteger(int id) { return Get<int>(id); }
-		public void SetTrigger(string n) { m_params[Key(n)] = true; Play(n); }
+		public void SetTrigger(string name) { m_params[Key(name)] = true; Play(name); }
 		public void SetTrigger(int id) { m_params[id] = true; Play(id); }
-		public void ResetTrigger(string n) { m_params[Key(n)] = false; }
+		public void ResetTrigger(string name) { m_params[Key(name)] = false; }
 		public void ResetTrigger(int id) { m_params[id] = false; }
 		public AnimatorControllerParameter[] parameters
 		{

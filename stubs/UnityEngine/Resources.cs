@@ -195,6 +195,8 @@ namespace UnityEngine
 		{
 			var setters = new List<Action>();
 			GameObject root = Node(j, name, setters, null);
+			Type own = Engine.FindType(name, typeof(MonoBehaviour));
+			if (own != null && !own.IsAbstract && !own.ContainsGenericParameters && root.GetComponent(own) == null) root.AddComponent(own);
 			foreach (Action a in setters) a();
 			return root;
 		}
