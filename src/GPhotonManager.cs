@@ -494,7 +494,7 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
 		m_IsLeaving = true;
 		for (int i = 0; i < RETRY_COUNT && PhotonNetwork.inRoom; ++i)
 		{
-			PhotonNetwork.LeaveRoom();
+			PhotonNetwork.LeaveRoom(false);
 
 			float fTime = 0f;
 			while (PhotonNetwork.inRoom && RETRY_DELAY * 3f > fTime)

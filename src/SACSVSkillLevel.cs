@@ -3,7 +3,8 @@ using System.Collections.Generic;
 /// <summary>
 /// Skill levels keyed by skill id and level. damage_1 to damage_3 and heal_1 to heal_3 are the
 /// skill's hits in order; the arrays end at the last hit with a damage or heal cell filled, so a
-/// one-hit skill needs damage_1 (0 for a pure heal).
+/// one-hit skill needs damage_1 (0 for a pure heal). A hit may also place summon_id and give
+/// buff_id.
 /// </summary>
 public class SACSVSkillLevel : GCSVParser
 {
@@ -12,6 +13,8 @@ public class SACSVSkillLevel : GCSVParser
 		public GCryptValue<int> id;
 		public GCryptValue<int> level;
 		public GCryptValue<int> bulletID;
+		public GCryptValue<int> summonID;
+		public GCryptValue<int> buffID;
 		public GCryptValue<int>[] damage;
 		public GCryptValue<int>[] heal;
 	};
@@ -51,6 +54,8 @@ public class SACSVSkillLevel : GCSVParser
 		data.id.value = GetItem_Int(hashValue, "id");
 		data.level.value = GetItem_Int(hashValue, "level");
 		data.bulletID.value = GetItem_Int(hashValue, "bullet_id");
+		data.summonID.value = GetItem_Int(hashValue, "summon_id");
+		data.buffID.value = GetItem_Int(hashValue, "buff_id");
 
 		int nHit = 0;
 		for (int i = 1; i <= SACSVSkill.MAX_HIT; ++i)

@@ -175,7 +175,7 @@ public class SAObjectAntenna : SAObject
 		// client.
 		hp = 0;
 	}
-	void OnIdelEnter()
+	void OnIdleEnter()
 	{
 		GSingletonMono<GSoundManager>.Inst.Add( GSingletonMono<SAPlayManager>.Inst.csvMap.antennaInstallSound.value, false, tmCache );
 	}

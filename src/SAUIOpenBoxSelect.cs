@@ -15,7 +15,7 @@ public class SAUIOpenBoxSelect : GUIBase
 	#endregion
 
 	#region Member Variable.
-	private SAUIOpenBox.S_Data m_stData = null;
+	private SAUIOpenBox.S_Data m_stData;
 
 	private List<SAUIOpenBoxItem> m_listItem = new List<SAUIOpenBoxItem>();
 	#endregion

@@ -280,13 +280,13 @@ public class SAUISceneLobby : GUIBase
 		switch (eMenu)
 		{
 			case E_MENU.Lobby:
+				_Show(gm.Get<SAUILobbyMenu>(), IsShow);
+				_Show(gm.Get<SAUILobbyChat>(), IsShow);
 				if (IsShow)
 				{
 					SAUserManager user = GSingletonMono<SAUserManager>.Inst;
 					LoadChar(user.charID, user.GetSelectCostume(user.charID), user.weaponID, true);
 				}
-				_Show(gm.Get<SAUILobbyMenu>(), IsShow);
-				_Show(gm.Get<SAUILobbyChat>(), IsShow);
 				break;
 
 			case E_MENU.Char:

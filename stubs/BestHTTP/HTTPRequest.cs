@@ -23,12 +23,9 @@ namespace BestHTTP
 		public byte[] RawData { get; set; }
 		public OnRequestFinishedDelegate Callback { get; set; }
 		public HTTPRequestStates State { get; internal set; }
-		public HTTPResponse Response { get; private set; }
-		public Exception Exception { get; private set; }
 		// the redirects this request may still take; the game also spends it as a retry budget
 		public int RedirectCount { get; set; }
 
-		public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback) { }
 		public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
 		{
 			Uri = uri;
@@ -42,8 +39,6 @@ namespace BestHTTP
 		public HTTPRequest Send()
 		{
 			State = HTTPRequestStates.Processing;
-			Response = null;
-			Exception = null;
 			Task.Run(Run);
 			return this;
 		}
@@ -72,7 +67,7 @@ namespace BestHTTP
 							if (!headers.TryGetValue(key, out List<string> values)) headers[key] = values = new List<string>();
 							values.AddRange(h.Value);
 						}
-						response = new HTTPResponse((int)r.StatusCode, r.ReasonPhrase, data, headers);
+						response = new HTTPResponse((int)r.StatusCode, data, headers);
 						state = HTTPRequestStates.Finished;
 					}
 				}
@@ -91,8 +86,6 @@ namespace BestHTTP
 			UnityEngine.Engine.Post(() =>
 			{
 				State = state;
-				Response = response;
-				Exception = error;
 				if (error != null) UnityEngine.Debug.LogWarning("HTTPRequest " + Uri + ": " + state + " " + error.Message);
 				Callback?.Invoke(this, response);
 			});

@@ -7,16 +7,14 @@ namespace BestHTTP
 	public class HTTPResponse
 	{
 		public int StatusCode { get; private set; }
-		public string Message { get; private set; }
 		public byte[] Data { get; private set; }
 		public Dictionary<string, List<string>> Headers { get; private set; }
 		public bool IsSuccess { get { return (StatusCode >= 200 && StatusCode < 300) || StatusCode == 304; } }
 		public string DataAsText { get { return Data == null ? string.Empty : Encoding.UTF8.GetString(Data); } }
 
-		internal HTTPResponse(int statusCode, string message, byte[] data, Dictionary<string, List<string>> headers)
+		internal HTTPResponse(int statusCode, byte[] data, Dictionary<string, List<string>> headers)
 		{
 			StatusCode = statusCode;
-			Message = message;
 			Data = data;
 			Headers = headers;
 		}

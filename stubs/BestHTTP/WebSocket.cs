@@ -27,7 +27,7 @@ namespace BestHTTP.WebSocket
 		public OnWebSocketClosedDelegate OnClosed;
 		public OnWebSocketErrorDelegate OnError;
 
-		public bool IsOpen { get { return m_socket.State == WebSocketState.Open && !m_closing; } }
+		bool IsOpen { get { return m_socket.State == WebSocketState.Open && !m_closing; } }
 
 		public WebSocket(Uri uri, string origin, string protocol)
 		{

@@ -6,9 +6,6 @@ namespace ExitGames.Client.Photon
 	// Photon's Hashtable: a missing key reads as null
 	public class Hashtable : Dictionary<object, object>
 	{
-		public Hashtable() { }
-		public Hashtable(int capacity) : base(capacity) { }
-
 		public new object this[object key]
 		{
 			get { object v; return TryGetValue(key, out v) ? v : null; }
@@ -29,7 +26,6 @@ namespace ExitGames.Client.Photon
 
 	public class OperationResponse
 	{
-		public byte OperationCode;
 		public short ReturnCode;
 		public string DebugMessage;
 		public Dictionary<byte, object> Parameters = new Dictionary<byte, object>();

@@ -382,11 +382,6 @@ public static class PhotonNetwork
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
 	{
-		return Instantiate(prefabName, position, rotation, group, null);
-	}
-
-	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
-	{
 		if (!inRoom)
 		{
 			Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: " + State);
@@ -404,7 +399,7 @@ public static class PhotonNetwork
 		var ids = new int[count];
 		for (int i = 0; i < count; i++) ids[i] = player.ID * 1000 + (++last);
 		room.m_lastViewId[player.ID] = last;
-		var e = new CacheEntry { kind = CacheKind.Instantiate, actor = player.ID, name = prefabName, position = position, rotation = rotation, group = group, data = data, viewIds = ids };
+		var e = new CacheEntry { kind = CacheKind.Instantiate, actor = player.ID, name = prefabName, position = position, rotation = rotation, viewIds = ids };
 		room.m_cache.Add(e);
 		return DoInstantiate(e);
 	}
@@ -425,11 +420,10 @@ public static class PhotonNetwork
 		for (int i = 0; i < views.Length; i++)
 		{
 			SetView(views[i], e, i);
-			views[i].instantiationData = e.data;
 			s_views[views[i].viewID] = views[i];
 		}
 		PhotonPlayer sender = room.m_players.FirstOrDefault(p => p.ID == e.actor);
-		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(sender, ServerTimestamp, views[0]), SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(sender, views[0]), SendMessageOptions.DontRequireReceiver);
 		return go;
 	}
 
@@ -438,7 +432,6 @@ public static class PhotonNetwork
 		v.viewID = e.viewIds[Math.Min(i, e.viewIds.Length - 1)];
 		v.ownerId = e.actor;
 		v.instantiationId = e.viewIds[0];
-		v.group = e.group;
 	}
 
 	internal static void UnregisterView(PhotonView view)
@@ -504,7 +497,7 @@ public static class PhotonNetwork
 		}
 		int gen = s_gen;
 		string url = ServiceUrl();
-		var op = new OperationResponse { OperationCode = 219 };
+		var op = new OperationResponse();
 		op[209] = name;
 		if (url == null)
 		{
@@ -622,7 +615,7 @@ public static class PhotonNetwork
 				if (m != null) observed.Add(new KeyValuePair<UnityEngine.MonoBehaviour, MethodInfo>(mb, m));
 			}
 			if (observed.Count == 0) continue;
-			var info = new PhotonMessageInfo(player, ServerTimestamp, view);
+			var info = new PhotonMessageInfo(player, view);
 			try
 			{
 				var write = new PhotonStream(true, null);
@@ -684,7 +677,6 @@ public static class PhotonNetwork
 		public object[] data;
 		public Vector3 position;
 		public Quaternion rotation;
-		public byte group;
 		public int[] viewIds;
 	}
 }

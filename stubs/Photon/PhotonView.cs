@@ -14,17 +14,13 @@ public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffer
 public struct PhotonMessageInfo
 {
 	public readonly PhotonPlayer sender;
-	public readonly int timeInt;
 	public readonly PhotonView photonView;
 
-	public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view)
+	public PhotonMessageInfo(PhotonPlayer player, PhotonView view)
 	{
 		sender = player;
-		timeInt = timestamp;
 		photonView = view;
 	}
-
-	public double timestamp { get { return (uint)timeInt / 1000.0; } }
 }
 
 public class PhotonStream
@@ -40,7 +36,6 @@ public class PhotonStream
 	}
 
 	public bool isWriting { get { return m_write; } }
-	public bool isReading { get { return !m_write; } }
 	public int Count { get { return m_data.Count; } }
 
 	public void SendNext(object obj)
@@ -63,13 +58,10 @@ public class PhotonView : Photon.MonoBehaviour
 	[SerializeField] int m_viewId;
 	[SerializeField] int m_ownerId;
 	[SerializeField] int m_instantiationId;
-	public byte group;
-	public object[] instantiationData;
 
 	public int viewID { get { return m_viewId; } set { m_viewId = value; } }
 	public int ownerId { get { return m_ownerId; } set { m_ownerId = value; } }
 	public int instantiationId { get { return m_instantiationId; } set { m_instantiationId = value; } }
-	public PhotonPlayer owner { get { return PhotonNetwork.room == null ? null : PhotonNetwork.room.m_players.FirstOrDefault(p => p.ID == ownerId); } }
 	public bool isMine
 	{
 		get { return (ownerId == PhotonNetwork.player.ID && PhotonNetwork.inRoom) || (ownerId == 0 && PhotonNetwork.isMasterClient); }
@@ -94,7 +86,7 @@ public class PhotonView : Photon.MonoBehaviour
 			case PhotonTargets.AllViaServer:
 			case PhotonTargets.AllBufferedViaServer:
 				PhotonPlayer sender = PhotonNetwork.player;
-				PhotonNetwork.Later(() => { if (this != null) ExecuteRpc(methodName, parameters, sender); });
+				PhotonNetwork.Later(() => { if (this != null && PhotonNetwork.inRoom) ExecuteRpc(methodName, parameters, sender); });
 				break;
 		}
 	}
@@ -109,7 +101,7 @@ public class PhotonView : Photon.MonoBehaviour
 	internal void ExecuteRpc(string methodName, object[] parameters, PhotonPlayer sender)
 	{
 		parameters = parameters ?? new object[0];
-		var info = new PhotonMessageInfo(sender, PhotonNetwork.ServerTimestamp, this);
+		var info = new PhotonMessageInfo(sender, this);
 		bool found = false;
 		foreach (UnityEngine.MonoBehaviour mb in GetComponents<UnityEngine.MonoBehaviour>())
 		{

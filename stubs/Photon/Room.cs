@@ -11,7 +11,6 @@ public class PhotonPlayer
 	public bool IsLocal { get; private set; }
 	public bool IsInactive { get; internal set; }
 	public Hashtable CustomProperties { get; internal set; }
-	public bool IsMasterClient { get { return PhotonNetwork.room != null && PhotonNetwork.room.m_masterId == ID; } }
 
 	public PhotonPlayer(bool isLocal, int actorID, string name)
 	{
@@ -89,8 +88,6 @@ public class Room : RoomInfo
 		PhotonNetwork.Later(() => PhotonNetwork.SendMonoMessage("OnPhotonCustomRoomPropertiesChanged", new object[] { changed }));
 		return true;
 	}
-
-	public override string ToString() { return "Room: '" + Name + "' " + (IsVisible ? "visible" : "hidden") + "," + (IsOpen ? "open" : "closed") + " " + PlayerCount + "/" + MaxPlayers; }
 }
 
 public class RoomOptions
@@ -105,11 +102,4 @@ public class RoomOptions
 	public string[] CustomRoomPropertiesForLobby = new string[0];
 }
 
-public enum LobbyType : byte { Default = 0 }
-
-public class TypedLobby
-{
-	public static readonly TypedLobby Default = new TypedLobby();
-	public string Name = string.Empty;
-	public LobbyType Type = LobbyType.Default;
-}
+public class TypedLobby { }
