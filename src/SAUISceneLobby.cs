@@ -113,14 +113,14 @@ public class SAUISceneLobby : GUIBase
 			gm.Get<SAUILobbyState>().modeReserve = SAUILobbyState.E_MODE.Info;
 			gm.Get<SAUILobbyState>().Show(true, E_POPUP_TYPE.Fixed, E_SHOW_TYPE.Hide);
 
+			// A new account has no nickname yet.
+			if (string.IsNullOrEmpty(GSingletonMono<SAUserManager>.Inst.nickName))
+				gm.Get<SAUIInputNickname>().Show(true, E_POPUP_TYPE.Popup, E_SHOW_TYPE.Hide);
+
 			E_MENU eMenu = E_MENU.Total != m_eMenuReserve ? m_eMenuReserve : E_MENU.Lobby;
 			m_eMenuReserve = E_MENU.Total;
 			m_eMenu = E_MENU.Total;
 			_SetMenu(eMenu);
-
-			// A new account has no nickname yet.
-			if (string.IsNullOrEmpty(GSingletonMono<SAUserManager>.Inst.nickName))
-				gm.Get<SAUIInputNickname>().Show(true, E_POPUP_TYPE.Popup, E_SHOW_TYPE.Hide);
 		}
 		else
 		{
@@ -263,8 +263,6 @@ public class SAUISceneLobby : GUIBase
 			}
 		}
 
-		_ShowMenu(eMenu, true);
-
 		SAUILobbyState uiState = GSingletonMono<GUIManager>.Inst.Get<SAUILobbyState>();
 		uiState.mode = E_MENU.Lobby == eMenu ? SAUILobbyState.E_MODE.Info : SAUILobbyState.E_MODE.SubMenu;
 		if (E_MENU.Lobby != eMenu)
@@ -272,6 +270,8 @@ public class SAUISceneLobby : GUIBase
 
 		m_eState = E_STATE.Tween;
 		m_fTweenTime = tweenTime;
+
+		_ShowMenu(eMenu, true);
 	}
 
 	private void _ShowMenu(E_MENU eMenu, bool IsShow)

@@ -336,4 +336,75 @@ public class NguiFilesTests
 		Assert.Equal(330f, rotate.tmRotate.localRotation.eulerAngles.y, 2);
 		Assert.Equal(0f, rotate.tmRotate.localRotation.eulerAngles.x, 2);
 	}
+	[Fact]
+	public void TextsComeFromTheShippedTableInTheChosenLanguage()
+	{
+		Engine.Reset();
+		string before = Localization.language;
+		try
+		{
+			GUIManager.SetLocalizationPath("CSV");
+			Localization.language = "English";
+			Assert.Equal("Gold", Localization.Get("TEXT_GOLD"));
+			Assert.Equal("TEXT_NO_SUCH_KEY", Localization.Get("TEXT_NO_SUCH_KEY"));
+
+			// a repair-time label formats the table's text for the current language
+			SAUIObjectRepairTime.Create(new GameObject("door").transform, 3f, Vector3.up);
+			var repair = Object.FindObjectOfType<SAUIObjectRepairTime>();
+			Assert.Equal("Repaired in 3 s", repair.uiLabelValue.text);
+			Assert.Equal(Vector3.up, repair.uiWorldToScreen.wolrdLocalPos);
+			Assert.True(repair.isShow);
+
+			var label = new GameObject("name").AddComponent<UILabel>();
+			var localize = label.gameObject.AddComponent<UILocalize>();
+			localize.setKey = "TEXT_DO_NOT_HAVE_ITEM";
+			Assert.Equal("Not owned", label.text);
+			Localization.language = "Korean";
+			Assert.Equal("골드", Localization.Get("TEXT_GOLD"));
+			Assert.Equal("미보유", label.text);
+		}
+		finally { Localization.language = before; }
+	}
+	[Fact]
+	public void RecyclingListBindsAWindowOfRowsAndMovesThemAsItScrolls()
+	{
+		Engine.Reset();
+		GameObject go = Inactive("list");
+		var panel = go.AddComponent<UIPanel>();
+		panel.clipping = UIPanel.Clipping.SoftClip;
+		panel.baseClipRegion = new Vector4(0f, 0f, 400f, 500f);
+		var scroll = go.AddComponent<UIScrollView>();
+		scroll.movement = UIScrollView.Movement.Vertical;
+		var grid = Child<UIGrid>(go, "grid");
+		grid.arrangement = UIGrid.Arrangement.Vertical;
+		grid.cellHeight = 100f;
+		var list = go.AddComponent<GUIScrollViewRecycle>();
+		list.uiPanel = panel;
+		list.uiScrollView = scroll;
+		list.uiGrid = grid;
+		go.SetActive(true);
+		Assert.Equal(5 + 26, list.viewItemTotal);
+
+		list.Init<SAUIWaitRoomPlayerItem>();
+		list.callbackSet = (i, row) => ((SAUIWaitRoomPlayerItem)row).SetData("row" + i);
+		list.UpdateData(100);
+		List<GUIBase> rows = list.listViewItem;
+		Assert.Equal(31, rows.Count);
+		Assert.Equal("row30", ((SAUIWaitRoomPlayerItem)rows[30]).uiLabelNickName.text);
+		Assert.Equal(-3000f, rows[30].tmCache.localPosition.y);
+		Assert.True(panel.enabled);
+
+		// twenty rows down: the window follows one row a frame, recycling the top rows to the end
+		scroll.transform.localPosition += new Vector3(0f, 2000f, 0f);
+		for (int i = 0; i < 25; i++) Engine.Frame();
+		var last = (SAUIWaitRoomPlayerItem)rows[rows.Count - 1];
+		Assert.Equal("row37", last.uiLabelNickName.text);
+		Assert.Equal(-3700f, last.tmCache.localPosition.y);
+		Assert.Equal("row7", ((SAUIWaitRoomPlayerItem)rows[0]).uiLabelNickName.text);
+
+		// a shorter list goes back to the top and hides the rows it does not need
+		list.UpdateData(10);
+		Assert.Equal(10, rows.FindAll(r => r.gameObject.activeSelf).Count);
+		Assert.Equal(Vector3.zero, scroll.transform.localPosition);
+	}
 }

@@ -165,7 +165,9 @@ public static class GameConsole
 		if (args.Count == 0) throw new ArgumentException("tap Type.Method [args]");
 		MonoBehaviour target = Find(args[0], out string name);
 		args.RemoveAt(0);
-		List<MethodInfo> methods = target.GetType().GetMethods(Members).Where(m => m.Name == name && !m.IsGenericMethodDefinition).ToList();
+		var methods = new List<MethodInfo>();
+		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			methods.AddRange(t.GetMethods(Members | BindingFlags.DeclaredOnly).Where(m => m.Name == name && !m.IsGenericMethodDefinition && methods.All(x => x.GetBaseDefinition() != m.GetBaseDefinition())));
 		if (methods.Count == 0) throw new MissingMethodException(target.GetType().Name + " has no method " + name);
 		MethodInfo method = methods.FirstOrDefault(m => m.GetParameters().Length == args.Count)
 			?? methods.FirstOrDefault(m => m.GetParameters().Count(p => !p.HasDefaultValue) <= args.Count && m.GetParameters().Length >= args.Count)

@@ -45,12 +45,6 @@ public static class Localization
 		return TryGet(key, out text) ? text : key;
 	}
 
-	public static bool Exists(string key)
-	{
-		string text;
-		return TryGet(key, out text);
-	}
-
 	static bool TryGet(string key, out string text)
 	{
 		text = null;

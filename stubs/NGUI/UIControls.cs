@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UIProgressBar : MonoBehaviour
 {
-	public static UIProgressBar current;
+	static UIProgressBar current;
 
 	[SerializeField] UIWidget mFG;
 	[SerializeField] float mValue = 1f;
@@ -54,7 +54,7 @@ public class UIProgressBar : MonoBehaviour
 public class UIToggle : MonoBehaviour
 {
 	static readonly List<UIToggle> s_list = new List<UIToggle>();
-	public static UIToggle current;
+	static UIToggle current;
 
 	public int group;
 	public UIWidget activeSprite;
@@ -114,8 +114,8 @@ public class UIToggle : MonoBehaviour
 
 public class UIInput : MonoBehaviour
 {
-	public static UIInput current;
-	public static UIInput selection;
+	static UIInput current;
+	static UIInput selection;
 
 	public UILabel label;
 	public int characterLimit;
@@ -192,7 +192,7 @@ public class UITextList : MonoBehaviour
 
 public class UIButton : MonoBehaviour
 {
-	public static UIButton current;
+	static UIButton current;
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
@@ -216,7 +216,7 @@ public class UIButtonScale : MonoBehaviour
 
 public class UIEventTrigger : MonoBehaviour
 {
-	public static UIEventTrigger current;
+	static UIEventTrigger current;
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 

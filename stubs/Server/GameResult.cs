@@ -8,9 +8,9 @@ namespace GameServerStandIn
 {
 	public partial class GameServer
 	{
-		// Victory in a team result (the game's SAPlayManager.E_RESULT); 0 in a blackout result.
-		public const int RESULT_WIN = 1;
-		public const int RESULT_LOSE = 2;
+		// Victory in a team result: the game's SAPlayManager.E_RESULT (Win, Lose, Draw).
+		public const int RESULT_WIN = 0;
+		public const int RESULT_LOSE = 1;
 		public const int WIN_POINT = 30;
 
 		private WS.InGameResult.Ack _GameResult(ServerAccount a, JObject data)
@@ -22,7 +22,8 @@ namespace GameServerStandIn
 			int victory = (int?)data["Victory"] ?? 0;
 			int rank = (int?)data["Rank"] ?? 0;
 
-			if (1 == mapType || (0 == mapType && 0 == victory && 0 < rank))
+			// A blackout (free-for-all) result carries a rank and no kill count.
+			if (1 == mapType || (0 == mapType && null == data["Kill"]))
 			{
 				int limit = (int)m_data.Config("BLACKOUT_GOLD_REWARD_LIMIT", 1000);
 				result.Gold = Math.Max(0, Math.Min((int?)data["Gold"] ?? 0, limit - a.BlackoutGold));

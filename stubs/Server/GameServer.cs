@@ -15,11 +15,7 @@ namespace GameServerStandIn
 {
 	public partial class GameServer
 	{
-#if SERVER_STANDALONE
-		public const string KEY = "REPLACE_WITH_32_CHAR_AES_KEY____";
-#else
 		public const string KEY = SAWeb.KEY;
-#endif
 		public const string CONFIG_PATH = "/client/config.json";
 		public const string CCU_PATH = "/dev/Dev_CCU";
 		public const string WEBRPC_PATH = "/webrpc/";

@@ -1,5 +1,6 @@
 // Stand-in for the game's servers: the console start. Ports: argument 1 or GAME_SERVER_PORT (web,
-// default 5080), argument 2 or GAME_SOCKET_PORT (websocket, default 3301).
+// default 5080), argument 2 or GAME_SOCKET_PORT (websocket, default 3301). GAME_SOCKET_HOST: the host
+// the client is told to open the websocket on (default 127.0.0.1; a GAME_HOSTS name reaches another port).
 using System;
 using System.Threading;
 
@@ -12,6 +13,7 @@ namespace GameServerStandIn
 			int httpPort = _Port(args, 0, "GAME_SERVER_PORT", 5080);
 			int socketPort = _Port(args, 1, "GAME_SOCKET_PORT", 3301);
 			GameServer server = GameServer.Start(httpPort, socketPort);
+			server.SocketHost = Environment.GetEnvironmentVariable("GAME_SOCKET_HOST") ?? server.SocketHost;
 			Console.WriteLine("server: web {0}, websocket ws://127.0.0.1:{1}/ws", server.Url, socketPort);
 
 			ManualResetEventSlim quit = new ManualResetEventSlim();

@@ -10,6 +10,7 @@ using GameServer = server::GameServerStandIn.GameServer;
 
 // The web protocol through the game's SAWeb (and its websocket through SAWebSocketManager) against
 // the server stand-in, started in-process on free loopback ports.
+[Collection("Engine")]
 public class ProtocolTests : IDisposable
 {
 	private readonly GameServer m_server;
