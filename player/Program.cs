@@ -9,7 +9,7 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-static class Program
+public static class Program
 {
 	static readonly Dictionary<string, string> s_scenes = new Dictionary<string, string>
 	{

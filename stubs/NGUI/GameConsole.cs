@@ -50,7 +50,7 @@ public static class GameConsole
 	// ---- screen ----
 
 	/// <summary> The scene, each shown panel and the text of its labels and inputs, indented by hierarchy. </summary>
-	internal static string ScreenText()
+	public static string ScreenText()
 	{
 		var sb = new StringBuilder();
 		sb.Append("scene ").Append(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name).Append('\n');
