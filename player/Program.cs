@@ -31,7 +31,7 @@ public static class Program
 	static HashSet<string> PlayScenes()
 	{
 		var scenes = new HashSet<string>();
-		string path = Path.Combine(Engine.ResourcesRoot, "CSV", "Map.csv");
+		string path = Path.Combine(Engine.ResourcesRoot, "CSV", "SACSVMap.csv");
 		if (false == File.Exists(path))
 			return scenes;
 		foreach (string line in File.ReadLines(path))

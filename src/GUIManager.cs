@@ -67,6 +67,11 @@ public class GUIManager : GSingletonMono<GUIManager>
 		SceneManager.sceneLoaded += OnSceneLoaded;
 	}
 
+	void OnDestroy()
+	{
+		SceneManager.sceneLoaded -= OnSceneLoaded;
+	}
+
 	//=============================================
 	// Load
 	//=============================================

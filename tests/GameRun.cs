@@ -62,5 +62,15 @@ public sealed class GameRun : IDisposable
 		Assert.True(done(), "timed out; screen:\n" + Screen());
 	}
 
+	// From the start to the lobby: boot, tap the login screen (guest sign-in), wait for SceneLobby.
+	public void LoginToLobby()
+	{
+		Boot();
+		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "SceneLogin");
+		RunUntil(() => Screen().Contains("SAUISceneLogin"));
+		Do("click");
+		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "SceneLobby", 60);
+	}
+
 	public void RunUntilScreen(string text, double seconds = 30) { RunUntil(() => Screen().Contains(text), seconds); }
 }
