@@ -41,8 +41,10 @@ public static class Program
 		return scenes;
 	}
 
-	static int Main()
+	// --debug: a development build (SAConfig.DEBUG: the server choice and id entry on the login screen).
+	static int Main(string[] args)
 	{
+		SAConfig.DEBUG = Array.IndexOf(args, "--debug") >= 0;
 		Engine.SceneMap = SceneBehaviour;
 		var lines = new BlockingCollection<string>();
 		var reader = new Thread(() =>

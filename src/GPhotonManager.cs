@@ -33,6 +33,7 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
 	private float m_fCheckIPTime;
 	private bool m_IsConnecting;
 	private bool m_IsLeaving;
+	private bool m_IsRejoinSync;
 	private Action m_callbackDisconnect;
 
 	private Coroutine m_coroutineCreateRoom;
@@ -202,6 +203,7 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
 		if (reJoin && PhotonNetwork.inRoom && null != PhotonNetwork.room)
 		{
 			m_strRejoinRoomName = PhotonNetwork.room.Name;
+			m_IsRejoinSync = null != objMyPlayer && objMyPlayer.enabledSync;
 			isEnableRejoin = true;
 			isReConnect = true;
 		}
@@ -305,6 +307,7 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
 		if (PhotonNetwork.inRoom && null != PhotonNetwork.room)
 		{
 			m_strRejoinRoomName = PhotonNetwork.room.Name;
+			m_IsRejoinSync = null != objMyPlayer && objMyPlayer.enabledSync;
 			isEnableRejoin = true;
 			isReConnect = true;
 		}
@@ -745,6 +748,11 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
 		if (obj.photonView.isMine)
 		{
 			objMyPlayer = obj;
+			// 경기 중 재입장 : 끊기기 전 동기화 상태를 이어간다
+			if (isRejoinRoom)
+			{
+				obj.enabledSync = m_IsRejoinSync;
+			}
 		}
 		else if (isMasterClient && null != objMyPlayer)
 		{

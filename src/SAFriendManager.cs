@@ -155,8 +155,14 @@ public class SAFriendManager : GSingletonMono<SAFriendManager>
 		return data;
 	}
 
+	// 자신의 정보는 SAUserManager 에서 (랭킹의 내 줄)
 	public S_Data FindData(string uid)
 	{
+		if (false == string.IsNullOrEmpty(uid) && uid == SAWeb.UID)
+		{
+			SAUserManager user = GSingletonMono<SAUserManager>.Inst;
+			return AddData(uid, user.nickName, user.exp, user.winPoint, null);
+		}
 		S_Data data = null;
 		if (false == string.IsNullOrEmpty(uid))
 		{

@@ -1383,7 +1383,7 @@ public class SAObject : MonoBehaviour
             SAObjectPlayer		objPlayer = SAPlayManager.Inst.FindObjectPlayer(sendIndex);
             // A connected player sender counts only when it is the local player. A remote player,
             // or any other sender type, falls through to the master-client rule.
-            if (null != objPlayer && true == objPlayer.objSync.connected)
+            if (null != objPlayer && null != objPlayer.objSync && true == objPlayer.objSync.connected)
             {
                 if (SAPlayManager.Inst.myPlayer == objPlayer)
                 {

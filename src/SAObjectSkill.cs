@@ -454,6 +454,12 @@ public class SAObjectSkill : MonoBehaviour
 		{
 			objSrc.objBeam.Show(csv.beamPrefab.value);
 		}
+		// 누르기 스킬의 소환물은 누를 때 조준 방향 끝에
+		int summonID = GSingleton<SACSVManager>.Inst.skillLevel.GetData(skillID, skillLevel).summonID.value;
+		if (0 != summonID && SACSVSkill.E_PRESS_TYPE.PressDown == csv.pressType.value)
+		{
+			GSingletonMono<SAPlayManager>.Inst.summon.Add(objSrc.type, objSrc.index, summonID, objSrc.tmCache.position + rot * Vector3.forward * csv.distance.value, rot, objSrc.id, skillID, 0);
+		}
 	}
 
 	public void OnSkillUse(int timestamp, int senderIndex, int skillID, int skillLevel, Vector3 pos, Quaternion rot, Vector3 dir, Vector3 target, int damage, int heal,
@@ -491,7 +497,7 @@ public class SAObjectSkill : MonoBehaviour
 		List<SAObject.S_Index> listDamage = _ToIndexList(jsonSearchIndex);
 		if (isDamage)
 		{
-			ApplyDamage(listDamage, objSrc.type, senderIndex, objSrc.id, skillID, 0, 0, damage, seq, timestamp);
+			ApplyDamage(listDamage, objSrc.type, senderIndex, objSrc.id, skillID, csvLevel.buffID.value, 0, damage, seq, timestamp);
 		}
 		else if (0 != csvLevel.bulletID.value)
 		{
@@ -521,17 +527,31 @@ public class SAObjectSkill : MonoBehaviour
 		{
 			ApplyHeal(_ToIndexList(jsonSearchIndexExt), objSrc.type, senderIndex, objSrc.id, skillID, heal, seq, timestamp);
 		}
+		// 자신/아군 대상 스킬의 버프, 소환물
+		if (0 != csvLevel.buffID.value && SACSVSkill.E_TARGET.None == csv.target.value)
+		{
+			_AddBuff(_ToIndexList(jsonSearchIndexExt), csvLevel.buffID.value);
+		}
+		if (0 != csvLevel.summonID.value)
+		{
+			GSingletonMono<SAPlayManager>.Inst.summon.Add(objSrc.type, senderIndex, csvLevel.summonID.value, target, rot, objSrc.id, skillID, damage);
+		}
 
 		if (0 != costumeBuffID)
 		{
 			List<SAObject.S_Index> listCostume = _ToIndexList(jsonSearchIndexCostume);
-			for (int i = 0; i < listCostume.Count; ++i)
+			_AddBuff(listCostume, costumeBuffID);
+		}
+	}
+
+	private static void _AddBuff(List<SAObject.S_Index> list, int buffID)
+	{
+		for (int i = 0; i < list.Count; ++i)
+		{
+			SAObject obj = SAObject.GetIndexTarget(list[i]);
+			if (SAObject.IsValid(obj) && 0 < obj.hp)
 			{
-				SAObject obj = SAObject.GetIndexTarget(listCostume[i]);
-				if (SAObject.IsValid(obj) && 0 < obj.hp)
-				{
-					obj.buff.Add(costumeBuffID, 0);
-				}
+				obj.buff.Add(buffID, 0);
 			}
 		}
 	}

@@ -13,6 +13,7 @@ public class SAPlayManager : GSingletonMono<SAPlayManager>
 	}
 
 	public const float PLAYER_RESPAWN_TIME = 5f;
+	public const int COMPUTER_PLAYER_INDEX = 1000;
 
 	private GObjectPool m_pool = new GObjectPool();
 	private Transform m_tmCache;
@@ -209,6 +210,8 @@ public class SAPlayManager : GSingletonMono<SAPlayManager>
 	{
 		gameOver = false;
 		m_IsShowResult = false;
+		_AddComputerPlayer(m_listBlueTeam, PunTeams.Team.blue);
+		_AddComputerPlayer(m_listRedTeam, PunTeams.Team.red);
 		playerJoinCount = Mathf.Max(playerJoinCount, m_hashPlayer.Count);
 
 		GPhotonManager.callbackRPCRoomDataReq = GetRoomData;
@@ -475,6 +478,8 @@ public class SAPlayManager : GSingletonMono<SAPlayManager>
 			{
 				objPlayer.objSync = objSync;
 				objSync.objSrc = objPlayer;
+				objSync.position = objPlayer.tmCache.position;
+				objSync.rotation = objPlayer.tmCache.rotation;
 				objSync.tmTarget = objPlayer.tmCache;
 			}
 			return objPlayer;
@@ -507,6 +512,7 @@ public class SAPlayManager : GSingletonMono<SAPlayManager>
 		}
 
 		objPlayer.Init(charID, charLevel, costumeID, costumeLevel, weaponID, weaponLevel);
+		objPlayer.uiName.Show(true, GUIBase.E_POPUP_TYPE.Fixed, GUIBase.E_SHOW_TYPE.Hide);
 
 		// 시작 위치
 		Vector3 pos = Vector3.zero;
@@ -532,6 +538,36 @@ public class SAPlayManager : GSingletonMono<SAPlayManager>
 		}
 		playerJoinCount = Mathf.Max(playerJoinCount, m_hashPlayer.Count);
 		return objPlayer;
+	}
+
+	// 서버 팀 정보에 있지만 방에 없는 사용자는 컴퓨터 캐릭터 (모든 클라이언트에서 같은 번호, 캐릭터)
+	private void _AddComputerPlayer(List<string> listUser, PunTeams.Team team)
+	{
+		PhotonPlayer[] players = GSingletonPun<GPhotonManager>.Inst.roomPlayerList;
+		List<string> listUserAll = new List<string>(m_listBlueTeam);
+		listUserAll.AddRange(m_listRedTeam);
+		for (int i = 0; i < listUser.Count; ++i)
+		{
+			if (System.Array.Exists(players, p => p.UserId == listUser[i]))
+			{
+				continue;
+			}
+			int index = COMPUTER_PLAYER_INDEX + listUserAll.IndexOf(listUser[i]);
+			m_hashTeam[index] = team;
+			List<int> listChar = new List<int>(GSingleton<SACSVManager>.Inst.character.hashList.Keys);
+			List<int> listWeapon = new List<int>(GSingleton<SACSVManager>.Inst.weapon.hashList.Keys);
+			listChar.Sort();
+			listWeapon.Sort();
+			Random.InitState(GSingletonPun<GPhotonManager>.Inst.roomUpdateTimestamp + index);
+			int charID = listChar[Random.Range(0, listChar.Count)];
+			int weaponID = SACSVMap.E_TYPE.Blackout == csvMap.type.value ? 0 : listWeapon[Random.Range(0, listWeapon.Count)];
+			SAObjectPlayer objPlayer = AddObjectPlayer(index, charID, 1, weaponID, 1, 0, 0, null);
+			if (null != objPlayer)
+			{
+				objPlayer.nickName = listUser[i];
+				objPlayer.uiName.uiLabelName.text = listUser[i];
+			}
+		}
 	}
 
 	public SAObjectPlayer FindObjectPlayer(int index)

@@ -115,6 +115,7 @@ public class SATutorialManager : GSingletonMono<SATutorialManager>
 
 		m_stProgress.value = 0;
 		m_stProgress.count = Mathf.Max(1, csv.actionCount.value);
+		_RunFunction(csv.functionID.value, csv.pos);
 
 		GUIManager uiManager = GSingletonMono<GUIManager>.Inst;
 		if (false == string.IsNullOrEmpty(csv.text.value))
@@ -147,6 +148,31 @@ public class SATutorialManager : GSingletonMono<SATutorialManager>
 			uiProgress.format = csv.format.value;
 			uiProgress.OnChangeCB(m_stProgress);
 			uiProgress.play = true;
+		}
+	}
+
+	// 단계 시작 기능 : UI 보이기/숨기기, 몬스터 생성 (단계 위치), 조작 막기/풀기
+	private void _RunFunction(int functionID, Vector3 pos)
+	{
+		SACSVTutorialFunction.S_Data csv = GSingleton<SACSVManager>.Inst.turorialFunc.GetData(functionID);
+		switch (csv.type.value)
+		{
+			case SACSVTutorialFunction.E_TYPE.ShowUI:
+			case SACSVTutorialFunction.E_TYPE.HideUI:
+				Transform tm = 0 < UIRoot.list.Count ? UIRoot.list[0].transform.Find(csv.param.value) : null;
+				GUIBase ui = null != tm ? tm.GetComponent<GUIBase>() : null;
+				if (null != ui)
+				{
+					ui.Show(SACSVTutorialFunction.E_TYPE.ShowUI == csv.type.value, GUIBase.E_POPUP_TYPE.Fixed, GUIBase.E_SHOW_TYPE.Hide);
+				}
+				break;
+			case SACSVTutorialFunction.E_TYPE.SpawnMonster:
+				GSingletonMono<SAPlayManager>.Inst.monster.Add(csv.value.value, pos, Quaternion.identity);
+				break;
+			case SACSVTutorialFunction.E_TYPE.LockInput:
+			case SACSVTutorialFunction.E_TYPE.UnlockInput:
+				GSingletonMono<GUIManager>.Inst.Get<SAUIPlayInput>().visible = SACSVTutorialFunction.E_TYPE.UnlockInput == csv.type.value;
+				break;
 		}
 	}
 

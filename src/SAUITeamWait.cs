@@ -21,9 +21,9 @@ public class SAUITeamWait : GUIBase
         _FitPosition();
         GSingletonMono<SAUIFitManager>.Inst.callbackResize += _FitPosition;
 
-        // Creates maxUser / 2 slots from the map loaded at Awake; for example a 6-user map gives 3
-        // slots.
-        for (int i = 0, count = GSingletonMono<SAPlayManager>.Inst.csvMap.maxUser.value / 2; i < count; ++i)
+        // Creates maxUser / 2 slots from the largest map of the table (no map is chosen yet at
+        // Awake); for example a 6-user map gives 3 slots.
+        for (int i = 0, count = GSingleton<SACSVManager>.Inst.map.maxUser / 2; i < count; ++i)
         {
             SAUITeamMakeItem uiItem = GSingletonMono<GUIManager>.Inst.GetPool<SAUITeamMakeItem>();
             uiItem.state = SAUITeamMakeItem.E_STATE.Empty;

@@ -19,6 +19,8 @@ public sealed class GameRun : IDisposable
 	public GameRun()
 	{
 		Engine.Reset();
+		SALoading.init = false;
+		SAWeb.DISCONNECT = false;
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
 		int web = FreePort(), socket = FreePort();
 		Server = GameServer.Start(web, socket);
@@ -67,10 +69,47 @@ public sealed class GameRun : IDisposable
 	{
 		Boot();
 		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "SceneLogin");
-		RunUntil(() => Screen().Contains("SAUISceneLogin"));
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<SAUISceneLogin>() != null && UnityEngine.Object.FindObjectOfType<SAUISceneLogin>().state == SAUISceneLogin.E_STATE.LoginTouch);
 		Do("click");
 		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "SceneLobby", 60);
 	}
 
 	public void RunUntilScreen(string text, double seconds = 30) { RunUntil(() => Screen().Contains(text), seconds); }
+
+	// A lobby button once the lobby's menu change is over (taps during it are ignored).
+	public void TapLobby(string handler)
+	{
+		RunUntil(() => false == GSingletonMono<GUIManager>.Inst.Get<SAUISceneLobby>().isTweening);
+		Do("tap " + handler);
+	}
+
+	// From the lobby into the practice play scene: mode select, practice, ready, SceneLoading.
+	public void EnterPractice()
+	{
+		TapLobby("SAUILobbyMenu.OnClickModeSelect");
+		TapLobby("SAUIModeSelectTeam.OnClickPractice");
+		RunUntilScreen("[SAUIWaitRoomPlayerList]");
+		TapLobby("SAUIWaitRoomPlayerList.OnClickReady");
+		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ScenePlayPractice", 60);
+	}
+
+	// From the lobby into a matched play scene (SACSVMap.E_TYPE Blackout: survival, Antenna: team), alone,
+	// then until its start countdown is over.
+	public void EnterMatch(SACSVMap.E_TYPE mapType)
+	{
+		TapLobby("SAUILobbyMenu.OnClickModeSelect");
+		if (SACSVMap.E_TYPE.Blackout == mapType)
+			TapLobby("SAUIModeSelectSurvival.OnClickSelect");
+		else
+		{
+			TapLobby("SAUIModeSelectTeam.OnClickSelect");
+			RunUntilScreen("[SAUITeamWait]");
+			TapLobby("SAUITeamWait.OnClickMatch");
+		}
+		RunUntilScreen("[SAUIWaitRoomPlayerList]");
+		TapLobby("SAUIWaitRoomPlayerList.OnClickReady");
+		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GSingletonMono<SAPlayManager>.Inst.csvMap.scene.value, 60);
+		SAPlayManager pm = GSingletonMono<SAPlayManager>.Inst;
+		RunUntil(() => pm.progressTime > pm.csvMap.startDelay.value, 10);
+	}
 }

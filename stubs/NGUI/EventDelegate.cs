@@ -80,12 +80,13 @@ public class EventDelegate
 		return null;
 	}
 
-	/// <summary> A console or view-file string as the given type (numbers, bools, enums by name, strings). </summary>
+	/// <summary> A console or view-file string as the given type (numbers, bools, enums by name, strings, a shown GameObject by name). </summary>
 	public static object Convert(string s, Type t)
 	{
 		if (t == typeof(string) || t == typeof(object)) return s;
 		if (s == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
 		if (t.IsEnum) return Enum.Parse(t, s, true);
+		if (t == typeof(GameObject)) return GameObject.Find(s);
 		return System.Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
 	}
 

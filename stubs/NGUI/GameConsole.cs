@@ -37,7 +37,7 @@ public static class GameConsole
 				case "click": Input.SimulateClick(); break;
 				case "wait": Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "dialog": AndroidDevice.AnswerDialog(Unquote(rest)); break;
-				default: Console.WriteLine("commands: screen | tap Type[#n].Method [args] | type Type[#n].field text | key KeyCode [seconds] | click | wait seconds | dialog button | quit"); break;
+				default: Console.WriteLine("commands: screen | tap Type[#n].Method [args] | tap Type[#n].widgetField | type Type[#n].field text | key KeyCode [seconds] | click | wait seconds | dialog button | quit"); break;
 			}
 		}
 		catch (Exception e)
@@ -90,6 +90,9 @@ public static class GameConsole
 			Indent(sb, indent).Append(go.name).Append(" [input]: \"").Append(OneLine(input.value)).Append("\"\n");
 		else if (label != null && label.enabled && label.text.Length > 0 && Visible(label))
 			Indent(sb, indent).Append(go.name).Append(": ").Append(OneLine(label.text)).Append('\n');
+		UIToggle toggle = go.GetComponent<UIToggle>();
+		if (toggle != null && toggle.enabled)
+			Indent(sb, indent).Append(go.name).Append(" [toggle]: ").Append(toggle.value ? "on" : "off").Append('\n');
 		foreach (Transform child in go.transform)
 			if (child.gameObject.activeSelf)
 				Print(child.gameObject, indent, sb, seen, counts);
@@ -168,6 +171,12 @@ public static class GameConsole
 		var methods = new List<MethodInfo>();
 		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			methods.AddRange(t.GetMethods(Members | BindingFlags.DeclaredOnly).Where(m => m.Name == name && !m.IsGenericMethodDefinition && methods.All(x => x.GetBaseDefinition() != m.GetBaseDefinition())));
+		// a widget held in that field: a touch on it (a toggle flips, a button fires)
+		if (methods.Count == 0 && args.Count == 0 && Held(target, name) is Component widget)
+		{
+			widget.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			return;
+		}
 		if (methods.Count == 0) throw new MissingMethodException(target.GetType().Name + " has no method " + name);
 		MethodInfo method = methods.FirstOrDefault(m => m.GetParameters().Length == args.Count)
 			?? methods.FirstOrDefault(m => m.GetParameters().Count(p => !p.HasDefaultValue) <= args.Count && m.GetParameters().Length >= args.Count)
@@ -190,17 +199,22 @@ public static class GameConsole
 		string spec = space < 0 ? rest : rest.Substring(0, space);
 		string text = space < 0 ? "" : Unquote(rest.Substring(space + 1).Trim());
 		MonoBehaviour owner = Find(spec, out string field);
-		object held = null;
-		for (Type t = owner.GetType(); t != null && held == null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, Members | BindingFlags.DeclaredOnly);
-			if (f != null) { held = f.GetValue(owner); break; }
-			PropertyInfo p = t.GetProperty(field, Members | BindingFlags.DeclaredOnly);
-			if (p != null) { held = p.GetValue(owner); break; }
-		}
+		object held = Held(owner, field);
 		UIInput input = held as UIInput ?? (held as Component)?.GetComponent<UIInput>() ?? (held as GameObject)?.GetComponent<UIInput>();
 		if (input == null) throw new ArgumentException(owner.GetType().Name + "." + field + " holds no UIInput");
 		input.Type(text);
+	}
+
+	static object Held(MonoBehaviour owner, string field)
+	{
+		for (Type t = owner.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(field, Members | BindingFlags.DeclaredOnly);
+			if (f != null) return f.GetValue(owner);
+			PropertyInfo p = t.GetProperty(field, Members | BindingFlags.DeclaredOnly);
+			if (p != null) return p.GetValue(owner);
+		}
+		return null;
 	}
 
 	static string Unquote(string s)

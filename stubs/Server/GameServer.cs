@@ -39,6 +39,8 @@ namespace GameServerStandIn
 		public string ServerDownBeginTime = string.Empty;
 		public string ServerDownEndTime = string.Empty;
 		public int MaxCCU = 5000;
+		public int OtherUsers;	// players online elsewhere, counted in the CCU
+		public int ComputerPlayers;	// places of each match filled by computer players
 		// The host the client's websocket is told to reach (AccountData.IpAddr).
 		public string SocketHost = "127.0.0.1";
 
@@ -135,7 +137,7 @@ namespace GameServerStandIn
 				if (CONFIG_PATH == path)
 					_Reply(context, 200, _ConfigJson());
 				else if (CCU_PATH == path)
-					_Reply(context, 200, JsonConvert.SerializeObject(new { CCU = SocketCount, Date = Date(DateTime.UtcNow) }));
+					_Reply(context, 200, JsonConvert.SerializeObject(new { CCU = SocketCount + OtherUsers, Date = Date(DateTime.UtcNow) }));
 				else if (AUTH_PATH == path)
 					_Reply(context, 200, JsonConvert.SerializeObject(new { ResultCode = null != FindAccount(context.Request.QueryString["uid"]) ? 1 : 2 }));
 				else if (path.StartsWith(WEBRPC_PATH) && "POST" == context.Request.HttpMethod)

@@ -1,6 +1,8 @@
 // Stand-in for the game's servers: the console start. Ports: argument 1 or GAME_SERVER_PORT (web,
 // default 5080), argument 2 or GAME_SOCKET_PORT (websocket, default 3301). GAME_SOCKET_HOST: the host
 // the client is told to open the websocket on (default 127.0.0.1; a GAME_HOSTS name reaches another port).
+// The config's gates: GAME_CLIENT_VER, GAME_CBT_TIME ("H~H", UTC+9), GAME_SERVER_DOWN_BEGIN/END; GAME_OTHER_USERS adds to the CCU;
+// GAME_COMPUTER_PLAYERS: places of each match computer players fill.
 using System;
 using System.Threading;
 
@@ -14,6 +16,12 @@ namespace GameServerStandIn
 			int socketPort = _Port(args, 1, "GAME_SOCKET_PORT", 3301);
 			GameServer server = GameServer.Start(httpPort, socketPort);
 			server.SocketHost = Environment.GetEnvironmentVariable("GAME_SOCKET_HOST") ?? server.SocketHost;
+			server.ClientVer = Environment.GetEnvironmentVariable("GAME_CLIENT_VER") ?? server.ClientVer;
+			server.CBTTime = Environment.GetEnvironmentVariable("GAME_CBT_TIME") ?? server.CBTTime;
+			server.ServerDownBeginTime = Environment.GetEnvironmentVariable("GAME_SERVER_DOWN_BEGIN") ?? server.ServerDownBeginTime;
+			server.ServerDownEndTime = Environment.GetEnvironmentVariable("GAME_SERVER_DOWN_END") ?? server.ServerDownEndTime;
+			server.OtherUsers = _Port(new string[0], 0, "GAME_OTHER_USERS", 0);
+			server.ComputerPlayers = _Port(new string[0], 0, "GAME_COMPUTER_PLAYERS", 0);
 			Console.WriteLine("server: web {0}, websocket ws://127.0.0.1:{1}/ws", server.Url, socketPort);
 
 			ManualResetEventSlim quit = new ManualResetEventSlim();

@@ -174,7 +174,7 @@ namespace GameServerStandIn
 						WhisperMessage.Req req = JsonConvert.DeserializeObject<WhisperMessage.Req>(packet.Body);
 						Session target = m_sessions.Values.FirstOrDefault(s => s.Uid == req.TargetUid) ?? m_sessions.Values.FirstOrDefault(s => s.Nick == req.TargetNick);
 						if (null != target)
-							_Send(target, "ChannelMsgRecv", new ChannelMsgRecv { Uid = session.Uid, Nick = session.Nick, Msg = req.Msg, Type = (int)E_CHAT.Whisper });
+							_Send(target, "ChannelMsgRecv", new ChannelMsgRecv { Uid = session.Uid, Nick = FindAccount(session.Uid).Nick, Msg = req.Msg, Type = (int)E_CHAT.Whisper });
 						_Send(session, "WhisperMessage", new WhisperMessage.Ack { TargetUid = req.TargetUid, TargetNick = req.TargetNick, Msg = req.Msg });
 					}
 					break;
@@ -262,9 +262,12 @@ namespace GameServerStandIn
 						_Send(session, "GameMatch", new GameMatch.Ack { GameId = gameId });
 						foreach (string uid in uids.Where(uid => uid != session.Uid))
 							_Push(uid, "GameMatchNotify", new GameMatchNotify.Ack { GameId = gameId });
-						if (2 == (int)GameData.Num(m_data.Find("SACSVMap", "id", req.MapId), "mode"))
-							foreach (string uid in uids)
-								_Push(uid, "TeamNotify", new TeamNotify.Ack { BlueTeam = uids, RedTeam = new string[0] });
+						// nobody else searches here, so the search is over at once: the match is who asked
+						// computer players fill the match: the other team of a team match, or more rivals
+						string[] cpu = Enumerable.Range(1, ComputerPlayers).Select(i => "CPU" + i).ToArray();
+						bool teamMatch = 2 == (int)GameData.Num(m_data.Find("SACSVMap", "id", req.MapId), "mode");
+						foreach (string uid in uids)
+							_Push(uid, "TeamNotify", new TeamNotify.Ack { BlueTeam = teamMatch ? uids : uids.Concat(cpu).ToArray(), RedTeam = teamMatch ? cpu : new string[0] });
 					}
 					break;
 				case "InGameSetting":

@@ -519,7 +519,7 @@ namespace GameServerStandIn
 
 		private int _Roll(Dictionary<string, string> row, string name, float defaultRate, int min, int max)
 		{
-			if ("gold" != name && !_Hit(row, name + "_rate", defaultRate))
+			if ("cash" == name && !_Hit(row, name + "_rate", defaultRate))
 				return 0;
 			min = (int)GameData.Num(row, name + "_min", min);
 			max = (int)GameData.Num(row, name + "_max", max);

@@ -58,13 +58,15 @@ namespace UnityEngine
 	}
 	public struct AnimatorClipInfo { public AnimationClip clip; public float weight; }
 
-	// no state machine: a state is what Play/CrossFade (or a trigger of the same name) entered; its tag is its name, its length one second
+	// no state machine: a state is what Play/CrossFade (or a trigger of the same name) entered; its tag is its name, its length one second;
+	// a state a trigger entered plays once and then the animator is back in its idle state, tagged Ready
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
 		readonly Dictionary<int, string> m_names = new Dictionary<int, string>();
 		int m_state;
 		double m_stateStart;
+		bool m_triggered;
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public Avatar avatar;
 		public float speed = 1f;
@@ -92,8 +94,8 @@ namespace UnityEngine
 		public void SetInteger(int id, int value) { m_params[id] = value; }
 		public int GetInteger(string name) { return Get<int>(Key(name)); }
 		public int GetInteger(int id) { return Get<int>(id); }
-		public void SetTrigger(string name) { m_params[Key(name)] = true; Play(name); }
-		public void SetTrigger(int id) { m_params[id] = true; Play(id); }
+		public void SetTrigger(string name) { m_params[Key(name)] = true; Play(name); m_triggered = true; }
+		public void SetTrigger(int id) { m_params[id] = true; Play(id); m_triggered = true; }
 		public void ResetTrigger(string name) { m_params[Key(name)] = false; }
 		public void ResetTrigger(int id) { m_params[id] = false; }
 		public AnimatorControllerParameter[] parameters
@@ -118,6 +120,7 @@ namespace UnityEngine
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
 		{
 			m_state = stateNameHash;
+			m_triggered = false;
 			m_stateStart = Time.timeAsDouble - (float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
 		}
 		public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = 0f) { Play(stateName, layer, fixedTime); }
@@ -128,6 +131,7 @@ namespace UnityEngine
 		public bool IsInTransition(int layer) { return false; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
+			if (m_triggered && (Time.timeAsDouble - m_stateStart) * speed >= 1f) { m_state = StringToHash("Ready"); m_triggered = false; }
 			return new AnimatorStateInfo { m_hash = m_state, m_tag = m_state, m_length = 1f, m_speed = speed, m_time = (float)(Time.timeAsDouble - m_stateStart) * speed };
 		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return new AnimatorStateInfo(); }

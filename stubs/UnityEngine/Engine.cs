@@ -116,8 +116,9 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in s_objects.ToArray())
-				if (go.transform.m_parent == null) DestroyNow(go);
+			for (int pass = 0; pass < 4 && s_objects.Count > 0; pass++)	// again for what OnDestroy handlers create
+				foreach (GameObject go in s_objects.ToArray())
+					if (go.transform.m_parent == null) DestroyNow(go);
 			s_objects.Clear();
 			s_behaviours.Clear();
 			s_agents.Clear();

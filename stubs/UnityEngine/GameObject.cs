@@ -108,7 +108,7 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
-			return Walk(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
+			return GetComponent(type) ?? Walk(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }

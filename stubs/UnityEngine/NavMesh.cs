@@ -124,6 +124,7 @@ namespace UnityEngine.AI
 			}
 			velocity = dt > 0 ? (p - start) / dt : Vector3.zero;
 			Pos = p;
+			if (m_corner >= m_path.m_corners.Length) m_path = null;	// arrived: no path any more
 			if (updatePosition) transform.position = p;
 			if (updateRotation && velocity.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.LookRotation(new Vector3(velocity.x, 0, velocity.z));
 		}

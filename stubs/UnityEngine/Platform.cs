@@ -158,7 +158,8 @@ namespace UnityEngine
 			Engine.Quit = true;
 		}
 		public static void Quit(int exitCode) { Quit(); }
-		public static void OpenURL(string url) { Debug.Log("[OpenURL] " + url); }
+		// the browser comes to the front: the app pauses, and resumes when the player comes back
+		public static void OpenURL(string url) { Debug.Log("[OpenURL] " + url); Engine.SendToAll("OnApplicationPause", true); Engine.Post(() => Engine.SendToAll("OnApplicationPause", false)); }
 		public static bool CanStreamedLevelBeLoaded(string levelName) { return Engine.SceneMap?.Invoke(levelName) != null; }
 		internal static void Raise(string msg, string trace, LogType type)
 		{

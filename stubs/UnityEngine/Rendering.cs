@@ -122,7 +122,7 @@ namespace UnityEngine
 		public bool receiveShadows = true;
 		public ShadowCastingMode shadowCastingMode;
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-		public Material[] sharedMaterials { get { return m_materials ?? (m_materials = new[] { new Material((Shader)null) { name = "Default-Material" } }); } set { m_materials = value; } }
+		public Material[] sharedMaterials { get { return m_materials ?? (m_materials = new[] { new Material(Shader.Find("Standard")) { name = "Default-Material" } }); } set { m_materials = value; } }
 		public Material sharedMaterial { get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; } set { m_materials = new[] { value }; } }
 		public Material[] materials { get { return sharedMaterials; } set { m_materials = value; } }
 		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }

@@ -1,0 +1,202 @@
+extern alias server;
+
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Issue 13, jobs 4, 5, 9 and 10: antenna and blackout matches, the result and its rewards, rejoin.
+[Collection("Engine")]
+public class ModeTests
+{
+	static SAPlayManager PM { get { return GSingletonMono<SAPlayManager>.Inst; } }
+	static GPhotonManager PH { get { return GSingletonPun<GPhotonManager>.Inst; } }
+
+	// the part of a localized text after its "{0}"
+	static string Tail(string key) { string text = Localization.Get(key); return text.Substring(text.IndexOf("}") + 1); }
+
+	// Walks there with the arrow keys, along the camera's ground axes, as far as the given distance.
+	static void WalkTo(GameRun run, SAObjectPlayer me, Vector3 target, float near)
+	{
+		run.RunUntil(() =>
+		{
+			Vector3 v = target - me.tmCache.position;
+			v.y = 0f;
+			if (near > v.magnitude)
+				return true;
+			float x = Vector3.Dot(v, SACamera.Inst.xAxis), y = Vector3.Dot(v, SACamera.Inst.yAxis);
+			if (0.2f < Mathf.Abs(x)) Input.SimulateKey(0f < x ? KeyCode.D : KeyCode.A, 0.05f);
+			if (0.2f < Mathf.Abs(y)) Input.SimulateKey(0f < y ? KeyCode.W : KeyCode.S, 0.05f);
+			return false;
+		}, 10);
+	}
+
+	// The killing hit on the enemy antenna (as a skill's hit calls it), then the like points it gives are
+	// brought to the own antenna.
+	static void DestroyRedAntennaAndWin(GameRun run)
+	{
+		SAObjectPlayer me = PM.myPlayer;
+		SAObjectAntenna red = ((SAMapAntenna)PM.map).antennaRed.objAntenna;
+		red.SetDamage(SAObject.E_OBJECT.Player, me.index, me.csvChar.id.value, 0, 0, 0, red.maxHP, 0, true, PH.timeStamp, false, 0);
+		run.RunUntilScreen("goWin: WIN", 15);
+	}
+
+	[Fact]
+	public void AntennaScoresOverTimeAndLikesFromItsDestroyBroughtHomeWin()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.LoginToLobby();
+			run.EnterMatch(SACSVMap.E_TYPE.Antenna);
+			SAObjectPlayer me = PM.myPlayer;
+			Assert.Equal(PunTeams.Team.blue, me.team);
+			Assert.Contains("uiLabelScoreBlue: 0/3", run.Screen());
+			Assert.Equal(SAPlayManager.E_RESULT.Draw, PM.GetWinResuit());
+
+			SAObjectAntenna red = ((SAMapAntenna)PM.map).antennaRed.objAntenna;
+			red.SetDamage(SAObject.E_OBJECT.Player, me.index, me.csvChar.id.value, 0, 0, 0, red.maxHP, 0, true, PH.timeStamp, false, 0);
+			run.RunUntilScreen(Localization.Get("TEXT_INGAME_DESTROY_ANTENNA"), 5);
+			Assert.Contains("uiLabelLike: 10", run.Screen());
+			run.RunUntilScreen("[SAUIObjectRepair]", 2);
+
+			// the live blue antenna scores over time, the destroyed red one does not
+			run.RunUntilScreen("uiLabelScoreBlue: 1/3", 10);
+			Assert.Contains("uiLabelScoreRed: 0/3", run.Screen());
+
+			// standing by the own antenna the 10 likes go in, past the target
+			run.RunUntilScreen("goWin: WIN", 10);
+			Assert.Equal(11, PM.GetScore(PunTeams.Team.blue));
+			Assert.Equal(0, me.likePoint);
+			Assert.Equal(SAPlayManager.E_RESULT.Win, PM.GetWinResuit());
+		}
+	}
+
+	[Fact]
+	public void ABatteryBroughtToTheDestroyedOwnAntennaRebuildsItSooner()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.LoginToLobby();
+			run.EnterMatch(SACSVMap.E_TYPE.Antenna);
+			SAObjectPlayer me = PM.myPlayer;
+			SAMapObjectAntenna home = ((SAMapAntenna)PM.map).antennaBlue;
+			home.objAntenna.SetDestroy();
+			run.RunUntil(() => null == home.objAntenna, 3);
+			Assert.InRange(home.repairEndTimestamp - PH.timeStamp, 8000, 10500);
+
+			// an item with a regen speed, once picked up, is a battery
+			PM.GetItem(me.index, 1, PH.timeStamp, PH.timeStamp);
+			Assert.Equal(1, me.repairItemID);
+			run.RunUntilScreen("[SAUIObjectRepairTime]", 5);
+			run.RunUntil(() => null != home.objAntenna, 3);
+			Assert.Equal(0, me.repairItemID);
+			Assert.Equal(home.objAntenna.maxHP, home.objAntenna.hp);
+
+			// meanwhile the red antenna scored: the blue team would lose now
+			run.RunUntil(() => 1 == PM.GetScore(PunTeams.Team.red), 5);
+			Assert.Equal(0, PM.GetScore(PunTeams.Team.blue));
+			Assert.Equal(SAPlayManager.E_RESULT.Lose, PM.GetWinResuit());
+		}
+	}
+
+	[Fact]
+	public void BlackoutRoomsCloseOnTheirTimerAndTheLastOneStandingWins()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.LoginToLobby();
+			run.EnterMatch(SACSVMap.E_TYPE.Blackout);
+			SAObjectPlayer me = PM.myPlayer;
+			SAMapBlackout map = (SAMapBlackout)PM.map;
+			Assert.Contains(string.Format(Localization.Get("TEXT_BLACKOUT_REMAIN_USER"), 1), run.Screen());
+			Assert.Equal(6, PM.weaponItem.hashData.Count);
+
+			// the weapon item of my room, picked up
+			int room = map.GetRoomIndex(me.tmCache.position);
+			WalkTo(run, me, PM.weaponItem.Find(room).tmCache.position, 0.5f);
+			run.RunUntilScreen("uiLabelWeaponChange: 1", 5);
+			Assert.Equal(5, PM.weaponItem.hashData.Count);
+
+			// the master drew a door to close 25-34 s on
+			run.RunUntil(() => -1 != map.selectRoomIndex, 5);
+			Assert.InRange(map.closeRoomTimestamp - PH.timeStamp, 20000, 35000);
+
+			// that timer, brought forward (the master's own message), for each door of my room
+			for (int d = 0; d < (int)SAMapBlackout.E_DIR.Total; ++d)
+			{
+				SAMapBlackout.S_Door door = map.room[room].door[d];
+				if (null == door)
+					continue;
+				bool last = 1 == map.room[room].openDoorCount;
+				me.SendCloseRoomTime(PH.timeStamp + 1500, room, d, false);
+				run.RunUntilScreen(Tail(last ? "TEXT_BLACKOUT_CLOSE_ROOM" : "TEXT_BLACKOUT_CLOSE_DOOR"), 5);
+				run.RunUntil(() => false == door.isOpen, 5);
+				Assert.True(map.roomObject[room].goDoor[d].activeSelf);
+			}
+
+			// sealed in: out of the match, the only one, so ranked first
+			run.RunUntil(() => 0 == me.hp, 5);
+			run.RunUntilScreen("uiLabelRank: " + string.Format(Localization.Get("TEXT_RANK"), 1), 5);
+			Assert.Contains(string.Format(Localization.Get("TEXT_BLACKOUT_REMAIN_USER"), 0), run.Screen());
+			Assert.Equal(1, PM.FindDeathTimestamp(me.index).rank);
+		}
+	}
+
+	[Fact]
+	public void TheResultGoesToTheServerAndItsRewardsBackToTheLobby()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.LoginToLobby();
+			run.EnterMatch(SACSVMap.E_TYPE.Antenna);
+			server::GameServerStandIn.ServerAccount account = run.Server.FindAccount(SAWeb.UID);
+			DestroyRedAntennaAndWin(run);
+
+			// the room's WebRPC reports the win, the server's InGameResult brings the box and the win points
+			run.RunUntilScreen("uiLabelRewardBoxTime:", 10);
+			Assert.Equal(30, account.WinPoint);
+			Assert.Equal(1, account.WinCount);
+			Assert.Equal(1, account.Boxes[0].Grade);
+			Assert.True(0 < account.DailyBoxPoint);
+			Assert.Equal(30, GSingletonMono<SAUserManager>.Inst.winPoint);
+
+			run.Do("tap SAUIPlayResult.OnClickExit");
+			run.RunUntil(() => "SceneLobby" == SceneManager.GetActiveScene().name, 10);
+			run.RunUntilScreen("uiLabelFixedTime:", 10);
+			Assert.Contains("uiLabelProgress: " + account.DailyBoxPoint + "/", run.Screen());
+			Assert.NotNull(GSingletonMono<SAUserManager>.Inst.GetBoxData(0));
+		}
+	}
+
+	[Fact]
+	public void ADroppedPlayerRejoinsTheRunningMatch()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.LoginToLobby();
+			run.EnterMatch(SACSVMap.E_TYPE.Antenna);
+			SAObjectPlayer me = PM.myPlayer;
+			string room = PH.roomName;
+			int actor = PH.localUser.ID;
+			Vector3 pos = me.tmCache.position;
+			int start = PH.roomUpdateTimestamp;
+
+			// what the ping watchdog does on a bad connection
+			PH.Disconnect(null, true);
+			run.RunUntilScreen("goActice: Reconnecting...", 5);
+			run.RunUntil(() => PH.inRoom && null != PH.objMyPlayer && PH.objMyPlayer.connected, 10);
+			Assert.Equal(room, PH.roomName);
+			Assert.Equal(actor, PH.localUser.ID);
+			Assert.Same(me, PM.myPlayer);
+			Assert.Same(PH.objMyPlayer, me.objSync);
+			Assert.Equal(pos, me.tmCache.position);
+			Assert.Equal(start, PH.roomUpdateTimestamp);
+			run.Do("wait 0.2");
+			Assert.DoesNotContain("Reconnecting", run.Screen());
+			Assert.Equal(PM.csvMap.scene.value, SceneManager.GetActiveScene().name);
+
+			Input.SimulateKey(KeyCode.W, 0.5f);
+			run.Do("wait 0.8");
+			Assert.NotEqual(pos, me.tmCache.position);
+		}
+	}
+}
