@@ -701,13 +701,28 @@ public class GPhotonManager : GSingletonPun<GPhotonManager>
 		}
 	}
 
-	public bool SendWebRPC(string name, Dictionary<string, object> data)
+	private Action<bool, Dictionary<string, object>> m_callbackWebRPC = null;
+
+	public bool SendWebRPC(string name, Dictionary<string, object> data, Action<bool, Dictionary<string, object>> callback = null)
 	{
 		if (false == PhotonNetwork.inRoom)
 		{
 			return false;
 		}
+		m_callbackWebRPC = callback;
 		return PhotonNetwork.WebRpc(name, data);
+	}
+
+	// WebRPC 응답을 보낸 쪽의 콜백에 넘긴다 (ResultCode 0 이 성공)
+	public override void OnWebRpcResponse(OperationResponse response)
+	{
+		Action<bool, Dictionary<string, object>> callback = m_callbackWebRPC;
+		m_callbackWebRPC = null;
+		if (null != callback)
+		{
+			object resultCode = response[207];
+			callback(0 != response.ReturnCode || (resultCode is int && 0 != (int)resultCode), response[208] as Dictionary<string, object>);
+		}
 	}
 
 	//--------------------------------------------------------------------------------------------

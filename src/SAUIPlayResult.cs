@@ -257,7 +257,7 @@ public class SAUIPlayResult : GUIBase
                 }
                 else
                 {
-                    if (false == GSingletonPun<GPhotonManager>.Inst.SendWebRPC("GameUpdate", data))
+                    if (false == GSingletonPun<GPhotonManager>.Inst.SendWebRPC("GameUpdate", data, OnPhotonWebRPCGameResultCB))
                     {
                         // WS.InGameResult.Ack 통신 실패 처리 로컬 데이터
                         WS.InGameResult.Ack recvData = new WS.InGameResult.Ack();
