@@ -142,6 +142,35 @@ public class ModeTests
 	}
 
 	[Fact]
+	public void AfterDeathInBlackoutWatchModeFollowsALiveRival()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.Server.ComputerPlayers = 2;
+			run.LoginToLobby();
+			run.EnterMatch(SACSVMap.E_TYPE.Blackout);
+			SAObjectPlayer me = PM.myPlayer;
+			Assert.Equal(3, PM.hashPlayer.Count);
+
+			// a rival's killing hit: out, third, the result offers watch mode
+			me.SetDamage(SAObject.E_OBJECT.Player, System.Linq.Enumerable.First(PM.hashPlayer.Keys, k => k != me.index), me.csvChar.id.value, 0, 0, 0, 99999, 0, true, PH.timeStamp, false, 0);
+			run.RunUntilScreen("uiLabelRank: " + string.Format(Localization.Get("TEXT_RANK"), 3), 5);
+			run.Do("tap SAUIPlayResultBattleSchool.OnClickWatchMode");
+			SAUIPlayWatchMode watch = GSingletonMono<GUIManager>.Inst.Get<SAUIPlayWatchMode>();
+			SAObjectPlayer first = watch.objPlayerTarget;
+			Assert.NotSame(me, first);
+			Assert.True(0 < first.hp);
+			Assert.Same(first.tmCache, SACamera.g_camera.target);
+			Assert.Contains("uiLabelDesc: " + string.Format(Localization.Get("TEXT_WATCH_PLAYER_VIEW"), first.nickName), run.Screen());
+
+			run.Do("tap SAUIPlayWatchMode.OnClickNextView");
+			Assert.NotSame(first, watch.objPlayerTarget);
+			Assert.NotSame(me, watch.objPlayerTarget);
+			Assert.Contains(string.Format(Localization.Get("TEXT_WATCH_PLAYER_VIEW"), watch.objPlayerTarget.nickName), run.Screen());
+		}
+	}
+
+	[Fact]
 	public void TheResultGoesToTheServerAndItsRewardsBackToTheLobby()
 	{
 		using (GameRun run = new GameRun())
