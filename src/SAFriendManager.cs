@@ -21,6 +21,7 @@ public class SAFriendManager : GSingletonMono<SAFriendManager>
 	private Dictionary<string, S_Data> m_hashData = new Dictionary<string, S_Data>();
 	private Dictionary<string, string> m_hashFaceBook = new Dictionary<string, string>();
 	private List<string> m_listTeam = new List<string>();
+	private List<string> m_listWait = new List<string>();		// 정보를 서버에 물어 기다리는 사용자
 	private float m_fUpdateFriendTime;
 
 	public List<string> listFriend = new List<string>();
@@ -110,6 +111,7 @@ public class SAFriendManager : GSingletonMono<SAFriendManager>
 		LoadNewly();
 		m_hashData.Clear();
 		m_hashFaceBook.Clear();
+		m_listWait.Clear();
 		DestroyTeam();
 		deleteCount = 0;
 		updateFriendListTime = 0f;
@@ -155,7 +157,7 @@ public class SAFriendManager : GSingletonMono<SAFriendManager>
 		return data;
 	}
 
-	// 자신의 정보는 SAUserManager 에서 (랭킹의 내 줄)
+	// 자신의 정보는 SAUserManager 에서 (랭킹의 내 줄), 서버에 물은 정보는 올 때까지 null
 	public S_Data FindData(string uid)
 	{
 		if (false == string.IsNullOrEmpty(uid) && uid == SAWeb.UID)
@@ -164,7 +166,7 @@ public class SAFriendManager : GSingletonMono<SAFriendManager>
 			return AddData(uid, user.nickName, user.exp, user.winPoint, null);
 		}
 		S_Data data = null;
-		if (false == string.IsNullOrEmpty(uid))
+		if (false == string.IsNullOrEmpty(uid) && false == m_listWait.Contains(uid))
 		{
 			m_hashData.TryGetValue(uid, out data);
 		}
@@ -208,9 +210,24 @@ public class SAFriendManager : GSingletonMono<SAFriendManager>
 			return false;
 		}
 		list.Add(uid);
-		// 정보를 아직 받지 못한 사용자
-		AddData(uid, null, -1, -1, null);
+		// 정보를 아직 받지 못한 사용자는 서버에 묻는다
+		if (string.IsNullOrEmpty(AddData(uid, null, -1, -1, null).nickName) && false == m_listWait.Contains(uid))
+		{
+			m_listWait.Add(uid);
+			SAWeb.Request<NetBase.UserSearchByUid.Req>(OnWebResponseUserSearchByUidCB, new NetBase.UserSearchByUid.Req(uid));
+		}
 		return true;
+	}
+
+	private void OnWebResponseUserSearchByUidCB(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp)
+	{
+		NetBase.UserSearchByUid.Ack ack = null;
+		if (SAWeb.E_RESPONSE.Success != SAWeb.Response<NetBase.UserSearchByUid.Ack>(req, resp, ref ack) || null == ack)
+		{
+			return;
+		}
+		AddData(ack.Summary.Uid, ack.Summary.Nick, ack.Summary.Exp, ack.Summary.WP, null);
+		m_listWait.Remove(ack.Summary.Uid);
 	}
 
 	public bool RemoveList(List<string> list, string uid)

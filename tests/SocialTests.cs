@@ -210,6 +210,45 @@ public class SocialTests
 		}
 	}
 
+	// Issue 19: the friend list carries uids only; after logging in again each user's record comes from the server.
+	[Fact]
+	public void FriendsShowNameLevelAndPointsAfterLoggingInAgain()
+	{
+		using (GameRun run = new GameRun())
+		{
+			ServerAccount alice = Lobby(run, "Alice");
+			NetBase.CreateAccount.Ack bobUser = NewUser(run, "Bob"), carolUser = NewUser(run, "Carol"), daveUser = NewUser(run, "Dave");
+			Assert.Null(Post<NetBase.AckBase>(run, new NetBase.FriendRequest.Req(alice.Uid), bobUser.Uid, bobUser.SessionKey).Err);
+			Assert.Null(Post<NetBase.AckBase>(run, new NetBase.FriendAllow.Req(bobUser.Uid), alice.Uid, alice.SessionKey).Err);
+			Assert.Null(Post<NetBase.AckBase>(run, new NetBase.FriendBlock.Req(carolUser.Uid), alice.Uid, alice.SessionKey).Err);
+			lock (run.Server.Sync)
+			{
+				ServerAccount bob = run.Server.FindAccount(bobUser.Uid), carol = run.Server.FindAccount(carolUser.Uid);
+				bob.Exp = 300; bob.WinPoint = 150;
+				carol.Exp = 100; carol.WinPoint = 40;
+			}
+			Engine.Reset();
+			SALoading.init = false;
+			run.LoginToLobby();
+			run.RunUntil(() => run.Server.IsOnline(alice.Uid));
+
+			run.TapLobby("SAUILobbyMenu.OnClickFriend");
+			run.RunUntilScreen("uiLabelName: Bob\n      uiLabelWinPoint: 150\n      uiLabelUserLevel: Lv.3");
+			run.Do("tap SAUIFriend.OnClickBlock");
+			run.RunUntilScreen("uiLabelName: Carol\n      uiLabelWinPoint: 40\n      uiLabelUserLevel: Lv.2");
+			run.TapLobby("SAUILobbyState.OnClickBack");
+			run.TapLobby("SAUILobbyMenu.OnClickRankSelect");
+			run.Do("tap SAUIRank.OnClickFriend");
+			run.RunUntilScreen("uiLabelName: Bob\n      uiLabelWinPoint: 150\n      uiLabelUserLevel: Lv.3");
+
+			Assert.Null(Post<NetBase.AckBase>(run, new NetBase.FriendRequest.Req(alice.Uid), daveUser.Uid, daveUser.SessionKey).Err);
+			run.RunUntilScreen("Dave님이 친구 신청을 했습니다.");
+			using Socket bobSocket = new Socket(run, bobUser, "Bob");
+			bobSocket.Send("PartyInvite", new WS.PartyInvite.Req { ReqUid = alice.Uid, MapId = 2 });
+			run.RunUntilScreen("uiLabelDesc: Bob님이 안테나 전에 초대했습니다.");
+		}
+	}
+
 	[Fact]
 	public void ChatGoesToTheChannelWhispersReachTheirTargetAndChannelsChange()
 	{

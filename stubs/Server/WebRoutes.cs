@@ -80,6 +80,7 @@ namespace GameServerStandIn
 			_Route<RewardSelect.Req>((req, a) => _Select(a, E_BOX_TYPE.Normal, req.Type, req.Id, req.Amount));
 			_Route<DailyBoxRewardSelect.Req>((req, a) => _Select(a, E_BOX_TYPE.Daily, req.Type, req.Id, req.Amount));
 			_Route<WPTopRanking.Req>(WPTopRankingRoute);
+			_Route<UserSearchByUid.Req>((req, a) => new UserSearchByUid.Ack { Summary = _Summary(FindAccount(req.FriendUid)) });
 		}
 
 		private ServerAccount _Other(string uid)
