@@ -80,13 +80,14 @@ public class EventDelegate
 		return null;
 	}
 
-	/// <summary> A console or view-file string as the given type (numbers, bools, enums by name, strings, a shown GameObject by name). </summary>
+	/// <summary> A console or view-file string as the given type (numbers, bools, enums by name, strings, a shown GameObject by name, a Vector2 as "(x,y)"). </summary>
 	public static object Convert(string s, Type t)
 	{
 		if (t == typeof(string) || t == typeof(object)) return s;
 		if (s == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
 		if (t.IsEnum) return Enum.Parse(t, s, true);
 		if (t == typeof(GameObject)) return GameObject.Find(s);
+		if (t == typeof(Vector2)) { string[] xy = s.Trim('(', ')').Split(','); return new Vector2(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture)); }
 		return System.Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
