@@ -107,6 +107,7 @@ public class SATutorialManager : GSingletonMono<SATutorialManager>
 		{
 			// 완료
 			AddComplete(m_nTermID);
+			SAWeb.Request<NetBase.TutorialComplete.Req>(SAWeb.OnWebResponseCB, new NetBase.TutorialComplete.Req(m_nTermID));
 			isPlay = false;
 			m_nTermID = 0;
 			m_nStepID = 0;

@@ -157,7 +157,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void TutorialStepsRunTheirOverlaysAndFunctionsToTheEnd()
+	public void TutorialStepsRunToTheEndAndStayDoneAfterLoggingInAgain()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -203,6 +203,14 @@ public class PlayTests
 			run.RunUntil(() => false == tutorial.isPlay, 3);
 			Assert.True(tutorial.IsComplete(3));
 			run.RunUntil(() => false == run.Screen().Contains("[SAUITutorial"), 3);
+
+			// the server kept the finished term: the same install logs in again and practice starts with the controls
+			Engine.Reset();
+			SALoading.init = false;
+			run.LoginToLobby();
+			run.EnterPractice();
+			run.RunUntilScreen("[SAUIPlayInput]", 10);
+			Assert.DoesNotContain(Localization.Get("TEXT_TUTORIAL_301"), run.Screen());
 		}
 	}
 

@@ -80,6 +80,7 @@ namespace GameServerStandIn
 			_Route<RewardSelect.Req>((req, a) => _Select(a, E_BOX_TYPE.Normal, req.Type, req.Id, req.Amount));
 			_Route<DailyBoxRewardSelect.Req>((req, a) => _Select(a, E_BOX_TYPE.Daily, req.Type, req.Id, req.Amount));
 			_Route<WPTopRanking.Req>(WPTopRankingRoute);
+			_Route<TutorialComplete.Req>((req, a) => { if (!a.TutorialSteps.Contains(req.TermID)) a.TutorialSteps.Add(req.TermID); return new AckBase(); });
 		}
 
 		private ServerAccount _Other(string uid)
