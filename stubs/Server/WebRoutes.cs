@@ -81,6 +81,7 @@ namespace GameServerStandIn
 			_Route<DailyBoxRewardSelect.Req>((req, a) => _Select(a, E_BOX_TYPE.Daily, req.Type, req.Id, req.Amount));
 			_Route<WPTopRanking.Req>(WPTopRankingRoute);
 			_Route<UserSearchByUid.Req>((req, a) => new UserSearchByUid.Ack { Summary = _Summary(FindAccount(req.FriendUid)) });
+			_Route<TutorialComplete.Req>((req, a) => { if (!a.TutorialSteps.Contains(req.TermID)) a.TutorialSteps.Add(req.TermID); return new AckBase(); });
 		}
 
 		private ServerAccount _Other(string uid)
