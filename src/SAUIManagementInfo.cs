@@ -60,6 +60,72 @@ public class SAUIManagementInfo : GUIBase
 		}
 	}
 
+	/// <summary>
+	/// The level-up button: a grey one (too few pieces, or the top level) sends nothing. The server
+	/// spends the pieces and raises the level; its answer plays the count-down and the FX.
+	/// </summary>
+	public void OnClickLevelUp()
+	{
+		if (Mathf.Approximately(uiSpriteButtonLevelUp.grayscale, 1f))
+			return;
+
+		NetBase.E_ITEM eItem = SACSVArenaUnlock.E_TYPE.Character == type ? NetBase.E_ITEM.Char : SACSVArenaUnlock.E_TYPE.Weapon == type ? NetBase.E_ITEM.Weapon : NetBase.E_ITEM.Costume;
+		GSingletonMono<GUIManager>.Inst.Get<SAUIWait>().Show(true, E_POPUP_TYPE.Fixed, E_SHOW_TYPE.Hide);
+		SAWeb.Request<NetBase.LevelUp.Req>(OnWebResponseLevelUpCB, new NetBase.LevelUp.Req((int)eItem, id));
+	}
+
+	void OnWebResponseLevelUpCB(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp)
+	{
+		GSingletonMono<GUIManager>.Inst.Get<SAUIWait>().Show(false, E_POPUP_TYPE.Total, E_SHOW_TYPE.Hide);
+
+		NetBase.LevelUp.Ack ack = null;
+		switch (SAWeb.Response<NetBase.LevelUp.Ack>(req, resp, out ack))
+		{
+			case SAWeb.E_RESPONSE.Success:
+				break;
+			case SAWeb.E_RESPONSE.Server:
+			case SAWeb.E_RESPONSE.Web:
+			case SAWeb.E_RESPONSE.Json:
+				SAWeb.Disconnect(req.Uri.ToString());
+				return;
+			default:
+				return;
+		}
+
+		GUIManager gm = GSingletonMono<GUIManager>.Inst;
+		SAUserManager user = GSingletonMono<SAUserManager>.Inst;
+		switch (type)
+		{
+			case SACSVArenaUnlock.E_TYPE.Character:
+				user.SetCharLevelUp(id, ack.Lv);
+				user.SetCharPiece(id, ack.Cnt);
+				SAActon.Log(SAActon.E_TYPE.CharLevelUp, id, 1);
+				break;
+			case SACSVArenaUnlock.E_TYPE.Weapon:
+				user.SetWeaponLevelUp(id, ack.Lv);
+				user.SetWeaponPiece(id, ack.Cnt);
+				SAActon.Log(SAActon.E_TYPE.WeaponLevelUp, id, 1);
+				break;
+			case SACSVArenaUnlock.E_TYPE.Costume:
+				user.SetCostumeLevelUp(id, ack.Lv);
+				user.SetCostumePiece(id, ack.Cnt);
+				SAActon.Log(SAActon.E_TYPE.CostumeLevelUp, id, 1);
+				break;
+		}
+
+		// The piece count runs down from the values the level-up screen shows, then the name
+		// block reads the new level.
+		if (gm.Get<SAUIManagementNamePiece>().isShow)
+			gm.Get<SAUIManagementNamePiece>().playLevelUp = true;
+		gm.Get<SAUILevelUpFX>().Show(true, E_POPUP_TYPE.Fixed, E_SHOW_TYPE.Hide);
+
+		id = id;
+		gm.Get<SAUIManagementName>().id = id;
+		GSingletonMono<SAItemCountManager>.Inst.updateFlags = SAItemCountManager.E_FLAG.Total;
+		gm.Get<SAUIManagementList>().UpdateInfo();
+		gm.Get<SAUIManagementMenu>().charID = gm.Get<SAUIManagementList>().selectCharID;
+	}
+
 	private int _GetLevel()
 	{
 		SAUserManager user = GSingletonMono<SAUserManager>.Inst;

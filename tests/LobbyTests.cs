@@ -379,4 +379,29 @@ public class LobbyTests
 			Assert.Equal(150, Account(run).WinPoint);
 		}
 	}
+
+	[Fact]
+	public void PiecesLevelUpACharacterAndTheLevelStays()
+	{
+		using (GameRun run = new GameRun())
+		{
+			Login(run);
+			Relogin(run, a => a.Chars[2] = new Inven { Lv = 1, Cnt = 10 });
+			Tap(run, "SAUILobbyMenu.OnClickCharacter");
+			run.Do("tap SAUICardItemPiece#2.OnClickSelect");
+			Tap(run, "SAUIManagementMenu.OnClickCharLevelUp");
+			run.Do("tap SAUIManagementInfo.uiSpriteButtonLevelUp");
+			run.RunUntilScreen("[SAUILevelUpFX]");
+			run.RunUntilScreen("uiLabelName: 닌자\n  uiLabelLevel: Lv.2\n  uiLabelAmount: 0 / 10");
+			Assert.Contains("uiLabelPiece: 0 / 20", run.Screen());
+			Assert.Equal(1f, UI<SAUIManagementInfo>().uiSpriteButtonLevelUp.grayscale);
+			Assert.Equal(2, Account(run).Chars[2].Lv);
+			Assert.Equal(0, Account(run).Chars[2].Cnt);
+
+			Relogin(run, a => { });
+			Tap(run, "SAUILobbyMenu.OnClickCharacter");
+			Assert.Contains("uiLabelName: 닌자\n    uiLabelLevel: Lv.2", run.Screen());
+			AssertAgrees(run);
+		}
+	}
 }

@@ -80,6 +80,7 @@ namespace GameServerStandIn
 			_Route<RewardSelect.Req>((req, a) => _Select(a, E_BOX_TYPE.Normal, req.Type, req.Id, req.Amount));
 			_Route<DailyBoxRewardSelect.Req>((req, a) => _Select(a, E_BOX_TYPE.Daily, req.Type, req.Id, req.Amount));
 			_Route<WPTopRanking.Req>(WPTopRankingRoute);
+			_Route<LevelUp.Req>(LevelUpRoute);
 		}
 
 		private ServerAccount _Other(string uid)
@@ -578,6 +579,27 @@ namespace GameServerStandIn
 			WPTopRanking.Ack ack = new WPTopRanking.Ack { List = list, PreList = m_prevRanking };
 			m_prevRanking = list;
 			return ack;
+		}
+
+		/// <summary>
+		/// Spends the pieces the level table names for the item's current level and raises it; a
+		/// piece_amount of 0 (or no row) is the top level.
+		/// </summary>
+		private AckBase LevelUpRoute(LevelUp.Req req, ServerAccount a)
+		{
+			E_ITEM type = (E_ITEM)req.Type;
+			Inven inven = null;
+			if (null == a.Pieces(type) || !a.Pieces(type).TryGetValue(req.Id, out inven))
+				throw new Reject("no_item");
+			string table = E_ITEM.Char == type ? "SACSVCharacterLevel" : E_ITEM.Weapon == type ? "SACSVWeaponLevel" : "SACSVCostumeLevel";
+			int need = (int)GameData.Num(m_data.Find(table, "id", req.Id, "level", inven.Lv), "piece_amount");
+			if (0 == need)
+				throw new Reject("max_level");
+			if (inven.Cnt < need)
+				throw new Reject("not_enough_pieces");
+			inven.Cnt -= need;
+			++inven.Lv;
+			return new LevelUp.Ack { Lv = inven.Lv, Cnt = inven.Cnt };
 		}
 	}
 }
