@@ -235,6 +235,38 @@ public class PlayTests
 		}
 	}
 
+	// Each shown bar (HP, name, rocket time, repair) stands where its object projects through the main and UI cameras.
+	static GUIWorldToScreen[] AssertBarsOnTheirObjects()
+	{
+		GUIWorldToScreen[] bars = Array.FindAll(UnityEngine.Object.FindObjectsOfType<GUIWorldToScreen>(), w => null != w.GetComponent<GUIBase>() && null != w.target);
+		foreach (GUIWorldToScreen bar in bars)
+		{
+			Vector3 v = Camera.main.WorldToViewportPoint(bar.target.position + Vector3.Scale(bar.target.lossyScale, bar.wolrdLocalPos));
+			Vector3 p = bar.transform.parent.InverseTransformPoint(GUIManager.uiCameraMain.ViewportToWorldPoint(v));
+			Assert.InRange(bar.transform.localPosition.x - p.x, -1f, 1f);
+			Assert.InRange(bar.transform.localPosition.y - p.y, -1f, 1f);
+			Assert.NotEqual(0f, bar.transform.localScale.x);
+		}
+		return bars;
+	}
+
+	[Fact]
+	public void BarsFollowTheirObjectsAsTheyMove()
+	{
+		using (GameRun run = new GameRun())
+		{
+			SAObjectPlayer computer;
+			SAObjectPlayer me = EnterMatchWithComputer(run, out computer);
+			Wait(0.2);
+			Assert.Contains(AssertBarsOnTheirObjects(), w => w.target == me.tmCache);
+			Vector3 start = me.tmCache.position;
+			run.Do("key D 0.5");
+			Wait(0.7);
+			Assert.True(me.tmCache.position.x > start.x + 1f);
+			Assert.Contains(AssertBarsOnTheirObjects(), w => w.target == computer.tmCache);
+		}
+	}
+
 	[Fact]
 	public void HitsHurtHealDeathFeedAndRespawn()
 	{
