@@ -197,4 +197,16 @@ public class LoginTests
 			Assert.Single(run.Server.Accounts);
 		}
 	}
+
+	[Fact]
+	public void AServerGoneWhileTheLobbyIsIdleShowsTheDisconnectDialog()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.LoginToLobby();
+			run.RunUntil(() => run.Server.IsOnline(SAWeb.UID));
+			run.Server.Stop();
+			run.RunUntilScreen("다시 로그인해주세요! [로그인 재시도]");
+		}
+	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for BestHTTP's WebSocket: over ClientWebSocket; OnOpen, OnMessage, OnError and OnClosed run on the frame loop.
+// Stand-in for BestHTTP's WebSocket: over ClientWebSocket; OnOpen, OnMessage, OnError and OnClosed run on the frame loop; a dropped connection errs with BestHTTP's message.
 using System;
 using System.IO;
 using System.Net.WebSockets;
@@ -21,6 +21,7 @@ namespace BestHTTP.WebSocket
 		readonly CancellationTokenSource m_cts = new CancellationTokenSource();
 		readonly SemaphoreSlim m_sendLock = new SemaphoreSlim(1, 1);
 		volatile bool m_closing;
+		readonly int m_resets = Engine.s_resets;
 
 		public OnWebSocketOpenDelegate OnOpen;
 		public OnWebSocketMessageDelegate OnMessage;
@@ -104,9 +105,11 @@ namespace BestHTTP.WebSocket
 
 		void Fail(Exception e)
 		{
-			if (m_closing) return;
+			if (m_closing || m_resets != Engine.s_resets) return;
 			m_closing = true;
 			m_cts.Cancel();
+			// a dropped connection reads as BestHTTP reports it
+			if ((e as WebSocketException)?.WebSocketErrorCode == WebSocketError.ConnectionClosedPrematurely) e = new Exception("TCP Stream closed unexpectedly by the remote server");
 			Engine.Post(() => OnError?.Invoke(this, e));
 		}
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the LC platform SDK (sign-in, store products, billing): sign-in succeeds with a player id stable for this machine; a purchase answers unpaid (cancelled) unless a test sets TestPurchaseReceipt; answers on the frame loop.
+// Stand-in for the LC platform SDK (sign-in, store products, billing): sign-in succeeds with a player id stable for this machine (with GAME_NO_ACCOUNT set, a device with no signed-in account: only the guest sign-in succeeds); a purchase answers unpaid (cancelled) unless a test sets TestPurchaseReceipt; answers on the frame loop.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,7 +33,11 @@ public class LCPlatform
 
 	public void Init(string appId, bool debug) { Engine.Post(() => InitCallback?.Invoke()); }
 
-	public void SignIn() { SignInAs("google"); }
+	public void SignIn()
+	{
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_NO_ACCOUNT"))) SignInAs("google");
+		else Engine.Post(() => LoginFailed?.Invoke("4"));	// SIGN_IN_REQUIRED: no account on the device
+	}
 
 	public void SignInForGuest() { SignInAs("guest"); }
 

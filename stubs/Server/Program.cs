@@ -3,6 +3,9 @@
 // the client is told to open the websocket on (default 127.0.0.1; a GAME_HOSTS name reaches another port).
 // The config's gates: GAME_CLIENT_VER, GAME_CBT_TIME ("H~H", UTC+9), GAME_SERVER_DOWN_BEGIN/END; GAME_OTHER_USERS adds to the CCU;
 // GAME_COMPUTER_PLAYERS: places of each match computer players fill.
+// Operator lines on standard input (kept running at its end): "announce <text>" to every user online;
+// "mail <uid> <E_ITEM> <id> <amount>" (e.g. "mail 00000001 Gold 0 500", "mail 00000001 Box 1 1");
+// "fail <uid>": that user's next match search fails.
 using System;
 using System.Threading;
 
@@ -24,12 +27,27 @@ namespace GameServerStandIn
 			server.ComputerPlayers = _Port(new string[0], 0, "GAME_COMPUTER_PLAYERS", 0);
 			Console.WriteLine("server: web {0}, websocket ws://127.0.0.1:{1}/ws", server.Url, socketPort);
 
+			new Thread(() => { string line; while (null != (line = Console.ReadLine())) _Operator(server, line); }) { IsBackground = true }.Start();
 			ManualResetEventSlim quit = new ManualResetEventSlim();
 			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; quit.Set(); };
 			AppDomain.CurrentDomain.ProcessExit += (sender, e) => quit.Set();
 			quit.Wait();
 			server.Stop();
 			return 0;
+		}
+
+		// an operator line: its command word and the rest
+		private static void _Operator(GameServer server, string line)
+		{
+			try
+			{
+				string[] part = (line.Trim() + " ").Split(' ', 2);
+				string[] args = part[1].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				if ("announce" == part[0]) server.Announce(part[1].Trim());
+				else if ("mail" == part[0]) server.SendMail(args[0], (int)Enum.Parse<NetBase.E_ITEM>(args[1], true), int.Parse(args[2]), int.Parse(args[3]));
+				else if ("fail" == part[0]) server.FailMatch(args[0]);
+			}
+			catch (Exception ex) { Console.Error.WriteLine("server: " + ex.Message); }
 		}
 
 		private static int _Port(string[] args, int index, string env, int defaultPort)

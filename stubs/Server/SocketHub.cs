@@ -46,6 +46,7 @@ namespace GameServerStandIn
 		private readonly Dictionary<string, int> m_lastChannel = new Dictionary<string, int>();
 		private readonly Dictionary<string, Party> m_parties = new Dictionary<string, Party>();
 		private readonly Dictionary<string, Game> m_games = new Dictionary<string, Game>();
+		private readonly HashSet<string> m_failMatch = new HashSet<string>();
 		private int m_nextGame = 1;
 
 		/// <summary>
@@ -66,6 +67,16 @@ namespace GameServerStandIn
 			lock (m_lock)
 				foreach (string uid in m_sessions.Keys)
 					_Push(uid, "ChannelMsgRecv", new ChannelMsgRecv { Msg = msg, Type = (int)E_CHAT.Announce });
+		}
+
+		/// <summary>
+		/// The user's next match search fails: GameCloseNotify (a body the client reads as
+		/// DailyReset.Ack) instead of a match.
+		/// </summary>
+		public void FailMatch(string uid)
+		{
+			lock (m_lock)
+				m_failMatch.Add(uid);
 		}
 
 		private async Task _AcceptSocket(HttpListenerContext context)
@@ -257,6 +268,12 @@ namespace GameServerStandIn
 					{
 						GameMatch.Req req = JsonConvert.DeserializeObject<GameMatch.Req>(packet.Body);
 						string[] uids = (req.Uids ?? new string[0]).Concat(new[] { session.Uid }).Distinct().ToArray();
+						if (m_failMatch.Remove(session.Uid))
+						{
+							foreach (string uid in uids)
+								_Push(uid, "GameCloseNotify", new DailyReset.Ack());
+							break;
+						}
 						string gameId = string.Format("G{0:D6}-{1}", m_nextGame++, req.MapId);
 						m_games[gameId] = new Game { MapId = req.MapId, Uids = uids };
 						_Send(session, "GameMatch", new GameMatch.Ack { GameId = gameId });

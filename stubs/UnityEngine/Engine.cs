@@ -17,6 +17,7 @@ namespace UnityEngine
 		public static bool Quit;
 
 		internal static int s_assetDepth, s_hold;
+		internal static int s_resets;	// Resets so far: a websocket opened before one reports no error after it (a new start)
 		static readonly List<GameObject> s_objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		static readonly List<AI.NavMeshAgent> s_agents = new List<AI.NavMeshAgent>();
@@ -126,6 +127,7 @@ namespace UnityEngine
 			s_invokes.Clear();
 			s_destroy.Clear();
 			while (s_posted.TryDequeue(out _)) { }
+			s_resets++;
 			Resources.ClearCache();
 			SceneManagement.SceneManager.ResetState();
 			Input.ResetState();

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW: an HTTP GET over HttpClient, a yield instruction until done; EscapeURL/UnEscapeURL.
+// Stand-in for UnityEngine.WWW: an HTTP GET over HttpClient to the host map's address (GAME_HOSTS, BestHTTP/HostMap.cs), a yield instruction until done; EscapeURL/UnEscapeURL.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -23,7 +23,7 @@ namespace UnityEngine
 			this.url = url;
 			m_task = Task.Run(async () =>
 			{
-				try { bytes = await s_client.GetByteArrayAsync(url); }
+				try { bytes = await s_client.GetByteArrayAsync(BestHTTP.HostMap.Apply(new Uri(url))); }
 				catch (Exception e) { error = e.Message; }
 			});
 		}
