@@ -117,7 +117,7 @@ public class EngineFilesTests
 		var ball = new GameObject("Sphere1");
 		new GameObject("Test").AddComponent<TestingRigidbodyCS>();
 		Engine.Run(1.5f);
-		Assert.Equal(270f, ball.transform.eulerAngles.z, 1);
+		Assert.Equal(270f, ball.transform.rotation.eulerAngles.z, 1);
 		Vector3 p = ball.transform.position;
 		Assert.InRange(p.z, 0.5f, 6.9f);
 		Assert.InRange(p.x / p.z, 2f / 7f - 0.01f, 2f / 7f + 0.01f);

@@ -179,7 +179,7 @@ public class NguiFilesTests
 		Assert.False(place.enabled);
 
 		Camera main = MainCamera();
-		float halfWidth = 10f * Mathf.Tan(main.fieldOfView * 0.5f * Mathf.Deg2Rad) * main.aspect;
+		float halfWidth = 10f * System.MathF.Tan(main.fieldOfView * 0.5f * Mathf.Deg2Rad) * main.aspect;
 		target.position = new Vector3(halfWidth / 2f, 0f, 10f);
 		place.enabled = true;
 		Assert.Equal(Vector3.one, go.transform.localScale);
@@ -247,7 +247,7 @@ public class NguiFilesTests
 		SAUIPlayDamage.Create(target, -50);
 		var damage = Object.FindObjectOfType<SAUIPlayDamage>();
 		// the prefab's wiring: the fade's end hides the number
-		EventDelegate.Add(damage.tweenAlpha.onFinished, new EventDelegate(damage, "OnEndTweenAlpha"));
+		damage.tweenAlpha.onFinished.Add(new EventDelegate(damage, "OnEndTweenAlpha"));
 		Assert.Equal("[b]50[-]", damage.uiLabelDamage.text);
 		Assert.Equal(Color.red, damage.uiLabelDamage.color);
 		Assert.False(damage.tweenPosition.enabled);
@@ -290,8 +290,8 @@ public class NguiFilesTests
 		item.tweenActive = new UITweener[] { show };
 		item.tweenAlpha.duration = 0.1f;
 		// the prefab's wiring: the show tween starts the fade, the fade's end closes the line
-		EventDelegate.Add(show.onFinished, new EventDelegate(item, "OnEndTweenShow"));
-		EventDelegate.Add(item.tweenAlpha.onFinished, new EventDelegate(item, "OnEndTweenClose"));
+		show.onFinished.Add(new EventDelegate(item, "OnEndTweenShow"));
+		item.tweenAlpha.onFinished.Add(new EventDelegate(item, "OnEndTweenClose"));
 		item.gameObject.SetActive(false);
 
 		item.SetText("kill", Color.yellow);

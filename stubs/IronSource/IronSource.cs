@@ -34,12 +34,6 @@ public class IronSourcePlacement
 	readonly string m_rewardName;
 	readonly int m_rewardAmount;
 
-	public IronSourcePlacement(string rewardName, int rewardAmount)
-	{
-		m_rewardName = rewardName;
-		m_rewardAmount = rewardAmount;
-	}
-
 	public string getRewardName() { return m_rewardName; }
 	public int getRewardAmount() { return m_rewardAmount; }
 }

@@ -11,7 +11,7 @@ public class LTDescr
 	internal Action<LTDescr> m_begin;
 	internal Action<LTDescr, float> m_apply;
 	internal bool m_begun;
-	internal Vector3 m_from, m_to, m_axis;
+	internal Vector3 m_from;
 	internal Quaternion m_fromRot;
 	public int id;
 

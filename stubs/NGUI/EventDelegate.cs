@@ -40,7 +40,6 @@ public class EventDelegate
 	[NonSerialized] Callback m_callback;
 
 	public EventDelegate() { }
-	public EventDelegate(Callback call) { m_callback = call; }
 	public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
 
 	public bool Execute()
@@ -100,36 +99,6 @@ public class EventDelegate
 			d.Execute();
 			if (i < list.Count && list[i] == d) ++i;
 		}
-	}
-
-	public static EventDelegate Set(List<EventDelegate> list, Callback callback)
-	{
-		var d = new EventDelegate(callback);
-		Set(list, d);
-		return d;
-	}
-	public static void Set(List<EventDelegate> list, EventDelegate del)
-	{
-		if (list == null) return;
-		list.Clear();
-		list.Add(del);
-	}
-
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return null;
-		foreach (EventDelegate d in list)
-			if (d != null && d.m_callback == callback) return d;
-		var nd = new EventDelegate(callback);
-		list.Add(nd);
-		return nd;
-	}
-	public static void Add(List<EventDelegate> list, EventDelegate ev)
-	{
-		if (list == null || ev == null) return;
-		foreach (EventDelegate d in list)
-			if (d != null && d.Equals(ev)) return;
-		list.Add(ev);
 	}
 
 	public override bool Equals(object obj)

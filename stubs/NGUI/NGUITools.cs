@@ -11,8 +11,6 @@ public class BetterList<T>
 	public void Add(T item) { m_items.Add(item); }
 	public bool Remove(T item) { return m_items.Remove(item); }
 	public bool Contains(T item) { return m_items.Contains(item); }
-	public void Clear() { m_items.Clear(); }
-	public IEnumerator<T> GetEnumerator() { return m_items.GetEnumerator(); }
 }
 
 public static class NGUIMath

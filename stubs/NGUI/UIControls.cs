@@ -119,7 +119,6 @@ public class UIInput : MonoBehaviour
 
 	public UILabel label;
 	public int characterLimit;
-	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] string mValue = "";
 
@@ -152,14 +151,6 @@ public class UIInput : MonoBehaviour
 	{
 		if (characterLimit > 0 && text.Length > characterLimit) text = text.Substring(0, characterLimit);
 		value = text;
-	}
-
-	public void Submit()
-	{
-		UIInput before = current;
-		current = this;
-		EventDelegate.Execute(onSubmit);
-		current = before;
 	}
 }
 
@@ -209,8 +200,6 @@ public class UIButton : MonoBehaviour
 
 public class UIButtonScale : MonoBehaviour
 {
-	public Vector3 hover = new Vector3(1.1f, 1.1f, 1.1f);
-	public Vector3 pressed = new Vector3(1.05f, 1.05f, 1.05f);
 	public float duration = 0.2f;
 }
 

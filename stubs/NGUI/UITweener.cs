@@ -102,18 +102,6 @@ public abstract class UITweener : MonoBehaviour
 		m_factor = m_sign < 0f ? 1f : 0f;
 		Sample(m_factor, false);
 	}
-
-	public static T Begin<T>(GameObject go, float duration) where T : UITweener
-	{
-		T comp = go.GetComponent<T>() ?? go.AddComponent<T>();
-		comp.m_started = false;
-		comp.m_factor = 0f;
-		comp.m_sign = 1f;
-		comp.duration = duration;
-		comp.style = Style.Once;
-		comp.enabled = true;
-		return comp;
-	}
 }
 
 public class TweenAlpha : UITweener

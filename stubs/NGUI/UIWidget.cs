@@ -23,7 +23,6 @@ public class UIWidget : UIRect
 	public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
 	public int width { get { return mWidth; } set { mWidth = Mathf.Max(2, value); } }
 	public int height { get { return mHeight; } set { mHeight = Mathf.Max(2, value); } }
-	public int depth { get { return mDepth; } set { mDepth = value; } }
 	/// <summary> The modified copy's grey-out amount: 0 in colour, 1 fully grey. </summary>
 	public float grayscale { get { return mGrayscale; } set { mGrayscale = value; } }
 

@@ -16,10 +16,7 @@ namespace ExitGames.Client.Photon
 	public enum EventCaching : byte
 	{
 		DoNotCache = 0,
-		AddToRoomCache = 4,
 		AddToRoomCacheGlobal = 5,
-		RemoveFromRoomCache = 6,
-		RemoveFromRoomCacheForActorsLeft = 7,
 	}
 
 	public enum ReceiverGroup : byte { Others = 0, All = 1, MasterClient = 2 }

@@ -86,7 +86,6 @@ public static class PhotonNetwork
 	public static PhotonPlayer[] playerList { get { return room == null ? new PhotonPlayer[0] : room.m_players.Where(p => !p.IsInactive).ToArray(); } }
 	// the server's clock in ms: this process's monotonic clock
 	public static int ServerTimestamp { get { return unchecked((int)(ServerClockBase + Now)); } }
-	public static double time { get { return (uint)ServerTimestamp / 1000.0; } }
 
 	public static int GetPing() { return networkingPeer.RoundTripTime; }
 
@@ -452,16 +451,9 @@ public static class PhotonNetwork
 		int sender = player.ID;
 		switch (options.CachingOption)
 		{
-			case EventCaching.AddToRoomCache:
 			case EventCaching.AddToRoomCacheGlobal:
 				r.m_cache.Add(new CacheEntry { kind = CacheKind.Event, actor = sender, global = options.CachingOption == EventCaching.AddToRoomCacheGlobal, code = eventCode, content = eventContent });
 				break;
-			case EventCaching.RemoveFromRoomCache:
-				r.m_cache.RemoveAll(e => e.kind == CacheKind.Event && (eventCode == 0 || e.code == eventCode) && (options.TargetActors == null || options.TargetActors.Contains(e.actor)));
-				return true;
-			case EventCaching.RemoveFromRoomCacheForActorsLeft:
-				r.m_cache.RemoveAll(e => e.kind == CacheKind.Event && !r.m_players.Any(p => p.ID == e.actor));
-				return true;
 		}
 		bool toMe = options.TargetActors != null ? options.TargetActors.Contains(sender) : options.Receivers != ReceiverGroup.Others;
 		if (toMe) Later(() => { if (room == r) DeliverEvent(eventCode, eventContent, sender); });

@@ -12,26 +12,14 @@ namespace UnityEngine
 	{
 		protected readonly string m_class;
 		public AndroidJavaObject(string className, params object[] args) { m_class = className; }
-		public void Call(string methodName, params object[] args) { AndroidDevice.Handle(m_class, methodName, args, typeof(void)); }
-		public T Call<T>(string methodName, params object[] args) { return (T)AndroidDevice.Handle(m_class, methodName, args, typeof(T)); }
 		public void CallStatic(string methodName, params object[] args) { AndroidDevice.Handle(m_class, methodName, args, typeof(void)); }
 		public T CallStatic<T>(string methodName, params object[] args) { return (T)AndroidDevice.Handle(m_class, methodName, args, typeof(T)); }
-		public T Get<T>(string fieldName) { return (T)AndroidDevice.Handle(m_class, fieldName, new object[0], typeof(T)); }
-		public T GetStatic<T>(string fieldName) { return Get<T>(fieldName); }
-		public void Set<T>(string fieldName, T val) { AndroidDevice.Handle(m_class, fieldName, new object[] { val }, typeof(void)); }
-		public void SetStatic<T>(string fieldName, T val) { Set(fieldName, val); }
 		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
 		public AndroidJavaClass(string className) : base(className) { }
-	}
-
-	public class AndroidJavaProxy
-	{
-		public readonly string javaInterface;
-		public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
 	}
 
 	public static class AndroidDevice

@@ -89,7 +89,6 @@ namespace UnityEngine
 			catch (Exception e) { Debug.LogException(e); }
 		}
 
-		public static Type FindType(string name) { return FindType(name, typeof(object)); }
 		internal static Type FindType(string name, Type baseType)
 		{
 			lock (s_types)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: keys and mouse buttons the console presses (SimulateKey, SimulateClick), axes, touches, location.
+// Stand-in for UnityEngine.Input: keys and mouse buttons the console presses (SimulateKey, SimulateClick), axes, location.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -6,17 +6,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32, Exclaim = 33, Quote = 39, Comma = 44, Minus = 45, Period = 46, Slash = 47, Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57, Colon = 58, Semicolon = 59, Equals = 61, Question = 63, LeftBracket = 91, Backslash = 92, RightBracket = 93, BackQuote = 96, A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109, N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122, Delete = 127, Keypad0 = 256, Keypad1 = 257, Keypad2 = 258, Keypad3 = 259, Keypad4 = 260, Keypad5 = 261, Keypad6 = 262, Keypad7 = 263, Keypad8 = 264, Keypad9 = 265, KeypadPeriod = 266, KeypadDivide = 267, KeypadMultiply = 268, KeypadMinus = 269, KeypadPlus = 270, KeypadEnter = 271, KeypadEquals = 272, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Insert = 277, Home = 278, End = 279, PageUp = 280, PageDown = 281, F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287, F7 = 288, F8 = 289, F9 = 290, F10 = 291, F11 = 292, F12 = 293, RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308, Menu = 319, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
-
-	public struct Touch
-	{
-		public int fingerId;
-		public Vector2 position, deltaPosition, rawPosition;
-		public float deltaTime;
-		public int tapCount;
-		public TouchPhase phase;
-	}
 
 	public static class Input
 	{
@@ -24,17 +13,7 @@ namespace UnityEngine
 		static readonly Dictionary<KeyCode, (int down, double until)> s_held = new Dictionary<KeyCode, (int, double)>();
 		static readonly Dictionary<KeyCode, int> s_up = new Dictionary<KeyCode, int>();
 		public static Vector3 mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
-		public static bool multiTouchEnabled = true;
-		public static bool simulateMouseWithTouches = true;
-		public static bool touchSupported { get { return false; } }
-		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException(nameof(index), "Index out of bounds."); }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
-		public static string inputString { get { return ""; } }
 		public static LocationService location { get; } = new LocationService();
-		public static Compass compass { get; } = new Compass();
 
 		// the console's key: held from the next frame for that many seconds (one frame when 0)
 		public static void SimulateKey(KeyCode key, float seconds) { s_pending.Enqueue((key, seconds)); }
@@ -57,15 +36,8 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return s_held.ContainsKey(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_held.TryGetValue(key, out var h) && h.down == Time.frameCount; }
 		public static bool GetKeyUp(KeyCode key) { return s_up.TryGetValue(key, out int f) && f == Time.frameCount; }
-		public static bool GetKey(string name) { return GetKey(Parse(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(Parse(name)); }
-		static KeyCode Parse(string name) { KeyCode k; return Enum.TryParse(name.Replace(" ", ""), true, out k) ? k : KeyCode.None; }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static bool anyKey { get { return s_held.Count > 0; } }
-		public static bool anyKeyDown { get { foreach (var h in s_held.Values) if (h.down == Time.frameCount) return true; return false; } }
 
 		public static float GetAxisRaw(string axis)
 		{
@@ -76,14 +48,10 @@ namespace UnityEngine
 				default: return 0f;
 			}
 		}
-		public static float GetAxis(string axis) { return GetAxisRaw(axis); }
-		public static bool GetButton(string b) { return b == "Fire1" ? GetMouseButton(0) : b == "Jump" && GetKey(KeyCode.Space); }
-		public static bool GetButtonDown(string b) { return b == "Fire1" ? GetMouseButtonDown(0) : b == "Jump" && GetKeyDown(KeyCode.Space); }
-		public static bool GetButtonUp(string b) { return b == "Fire1" ? GetMouseButtonUp(0) : b == "Jump" && GetKeyUp(KeyCode.Space); }
 	}
 
 	public enum LocationServiceStatus { Stopped, Initializing, Running, Failed }
-	public struct LocationInfo { public float latitude, longitude, altitude, horizontalAccuracy, verticalAccuracy; public double timestamp; }
+	public struct LocationInfo { }
 
 	// this machine has no location device: location is off
 	public class LocationService
@@ -95,5 +63,4 @@ namespace UnityEngine
 		public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters = 10f) { Start(); }
 		public void Stop() { status = LocationServiceStatus.Stopped; }
 	}
-	public class Compass { public bool enabled; public float magneticHeading, trueHeading; }
 }

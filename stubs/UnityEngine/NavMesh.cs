@@ -21,8 +21,6 @@ namespace UnityEngine.AI
 		internal Vector3[] m_corners = new Vector3[0];
 		public Vector3[] corners { get { return (Vector3[])m_corners.Clone(); } }
 		public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-		public void ClearCorners() { m_corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
-		public int GetCornersNonAlloc(Vector3[] results) { int n = Math.Min(results.Length, m_corners.Length); Array.Copy(m_corners, results, n); return n; }
 	}
 
 	public static class NavMesh
@@ -55,36 +53,20 @@ namespace UnityEngine.AI
 		bool m_placed;
 		NavMeshPath m_path;
 		int m_corner;
-		public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset, obstacleAvoidanceType_priority;
-		public bool updatePosition = true, updateRotation = true, updateUpAxis = true, autoBraking = true, autoRepath = true, autoTraverseOffMeshLink = true, isStopped;
+		public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f;
+		public bool updatePosition = true, updateRotation = true, isStopped;
 		public ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
-		public int avoidancePriority = 50, areaMask = -1, agentTypeID;
+		public int areaMask = -1;
 		public Vector3 velocity { get; set; }
-		public Vector3 desiredVelocity { get { return velocity; } }
 
 		Vector3 Pos { get { if (!m_placed) { m_pos = transform.position; m_placed = true; } return m_pos; } set { m_pos = value; m_placed = true; } }
 		public Vector3 nextPosition { get { return Pos; } set { Pos = value; } }
-		public bool isOnNavMesh { get { return enabled && gameObject.activeInHierarchy; } }
 		public bool hasPath { get { return m_path != null; } }
 		public bool pathPending { get { return false; } }
-		public NavMeshPathStatus pathStatus { get { return m_path != null ? m_path.status : NavMeshPathStatus.PathInvalid; } }
-		public NavMeshPath path { get { var p = new NavMeshPath(); if (m_path != null) { p.m_corners = m_path.m_corners; p.status = m_path.status; } return p; } set { SetPath(value); } }
 		public Vector3 destination
 		{
 			get { return m_path != null && m_path.m_corners.Length > 0 ? m_path.m_corners[m_path.m_corners.Length - 1] : Pos; }
 			set { SetDestination(value); }
-		}
-		public Vector3 steeringTarget { get { return m_path != null && m_corner < m_path.m_corners.Length ? m_path.m_corners[m_corner] : Pos; } }
-		public float remainingDistance
-		{
-			get
-			{
-				if (m_path == null) return 0f;
-				float d = 0f;
-				Vector3 p = Pos;
-				for (int i = m_corner; i < m_path.m_corners.Length; i++) { d += Vector3.Distance(p, m_path.m_corners[i]); p = m_path.m_corners[i]; }
-				return d;
-			}
 		}
 
 		public bool SetDestination(Vector3 target)
@@ -100,10 +82,7 @@ namespace UnityEngine.AI
 			m_corner = 0;
 			return true;
 		}
-		public bool CalculatePath(Vector3 target, NavMeshPath p) { return NavMesh.CalculatePath(Pos, target, areaMask, p); }
 		public void ResetPath() { m_path = null; velocity = Vector3.zero; }
-		public bool Warp(Vector3 p) { Pos = p; transform.position = p; ResetPath(); return true; }
-		public void Move(Vector3 offset) { Pos += offset; if (updatePosition) transform.position = Pos; }
 		[Obsolete] public void Stop() { isStopped = true; }
 		[Obsolete] public void Resume() { isStopped = false; }
 
@@ -134,7 +113,7 @@ namespace UnityEngine.AI
 	{
 		public NavMeshObstacleShape shape = NavMeshObstacleShape.Box;
 		public bool carving, carveOnlyStationary = true;
-		public float radius = 0.5f, height = 1f, carvingMoveThreshold = 0.1f, carvingTimeToStationary = 0.5f;
-		public Vector3 center, size = Vector3.one, velocity;
+		public float radius = 0.5f, height = 1f;
+		public Vector3 size = Vector3.one;
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
 		public static float maximumDeltaTime = 0.3333333f;
-		public static int captureFramerate;
 		public static int frameCount { get; private set; }
 		public static float time { get { return (float)s_time; } }
 		public static double timeAsDouble { get { return s_time; } }
@@ -23,9 +22,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return (float)s_delta; } }
 		public static float unscaledDeltaTime { get { return (float)s_unscaledDelta; } }
 		public static float smoothDeltaTime { get { return (float)s_delta; } }
-		public static float fixedTime { get { return (float)s_time; } }
-		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
-		public static float timeSinceLevelLoad { get { return (float)(s_time - s_levelLoad); } }
 		public static float realtimeSinceStartup { get { return (float)Engine.s_clock.Elapsed.TotalSeconds; } }
 		public static double realtimeSinceStartupAsDouble { get { return Engine.s_clock.Elapsed.TotalSeconds; } }
 
@@ -53,8 +49,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild = true;
-		public static bool developerConsoleVisible;
 		public static ILogger unityLogger { get; } = new ConsoleLogger();
 
 		internal static void Write(LogType type, string msg, string trace)
@@ -67,33 +61,15 @@ namespace UnityEngine
 		static string S(object o) { return o == null ? "Null" : o.ToString(); }
 		static string Trace() { return Environment.StackTrace; }
 		public static void Log(object message) { Write(LogType.Log, S(message), ""); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogFormat(Object context, string format, params object[] args) { LogFormat(format, args); }
 		public static void LogWarning(object message) { Write(LogType.Warning, S(message), ""); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-		public static void LogWarningFormat(Object context, string format, params object[] args) { LogWarningFormat(format, args); }
 		public static void LogError(object message) { Write(LogType.Error, S(message), Trace()); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-		public static void LogErrorFormat(Object context, string format, params object[] args) { LogErrorFormat(format, args); }
 		public static void LogException(Exception e) { Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? ""); }
-		public static void LogException(Exception e, Object context) { LogException(e); }
-		public static void LogAssertion(object message) { Write(LogType.Assert, S(message), Trace()); }
-		public static void Assert(bool condition) { if (!condition) LogAssertion("Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) LogAssertion(message); }
-		public static void Assert(bool condition, string message) { if (!condition) LogAssertion(message); }
-		public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) LogAssertion(string.Format(format, args)); }
-		public static void Break() { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
 	}
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
 	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum ApplicationInstallMode { Unknown, Store, DeveloperBuild, Adhoc, Enterprise, Editor }
 
 	public static class Application
 	{
@@ -101,21 +77,13 @@ namespace UnityEngine
 		public static event LogCallback logMessageReceived;
 		public static event LogCallback logMessageReceivedThreaded;
 		public static event Action quitting;
-		public static event Action<bool> focusChanged;
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isFocused { get { return true; } }
 		public static string version = "1.0.0";
 		public static string identifier = "com.game.client";
-		public static string productName = "Game";
-		public static string companyName = "Studio";
-		public static string unityVersion { get { return "2018.4.0f1"; } }
 		public static int targetFrameRate = -1;
 		public static bool runInBackground;
-		public static ApplicationInstallMode installMode { get { return ApplicationInstallMode.Store; } }
 		public static SystemLanguage systemLanguage
 		{
 			get
@@ -135,11 +103,7 @@ namespace UnityEngine
 				}
 			}
 		}
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-		public static string persistentDataPath { get { return Data(); } }
 		public static string temporaryCachePath { get { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-cache")).FullName; } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
 		internal static string Data()
 		{
@@ -157,51 +121,32 @@ namespace UnityEngine
 			quitting?.Invoke();
 			Engine.Quit = true;
 		}
-		public static void Quit(int exitCode) { Quit(); }
 		// the browser comes to the front: the app pauses, and resumes when the player comes back
 		public static void OpenURL(string url) { Debug.Log("[OpenURL] " + url); Engine.SendToAll("OnApplicationPause", true); Engine.Post(() => Engine.SendToAll("OnApplicationPause", false)); }
-		public static bool CanStreamedLevelBeLoaded(string levelName) { return Engine.SceneMap?.Invoke(levelName) != null; }
 		internal static void Raise(string msg, string trace, LogType type)
 		{
 			logMessageReceived?.Invoke(msg, trace, type);
 			logMessageReceivedThreaded?.Invoke(msg, trace, type);
 		}
-		internal static void Focus(bool f) { focusChanged?.Invoke(f); }
 	}
 
 	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-	public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-
-	public struct Resolution { public int width, height, refreshRate; }
 
 	public static class Screen
 	{
 		public static int width = 1280;
 		public static int height = 720;
-		public static float dpi = 320f;
 		public static bool fullScreen = true;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
-		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-		public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft = true, autorotateToLandscapeRight = true;
-		public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-		public static void SetResolution(int w, int h, bool full, int refreshRate) { SetResolution(w, h, full); }
 	}
 
 	public static class QualitySettings
 	{
-		public static string[] names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
 		static int s_level = 2;
 		public static int antiAliasing;
-		public static int vSyncCount = 1;
-		public static int GetQualityLevel() { return s_level; }
-		public static void SetQualityLevel(int index) { s_level = index; }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_level = index; }
 	}
-
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
 
 	public static class SystemInfo
 	{
@@ -218,14 +163,7 @@ namespace UnityEngine
 			}
 		}
 		public static string deviceModel { get { return "Stand-in Android Device"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
 		public static string operatingSystem { get { return "Android OS 9 / API-28"; } }
-		public static int systemMemorySize { get { return 4096; } }
-		public static int graphicsMemorySize { get { return 1024; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static string graphicsDeviceName { get { return "Stand-in GPU"; } }
-		public static bool supportsGyroscope { get { return false; } }
 	}
 
 	// Persisted as JSON in a file: FilePath if set, else PLAYERPREFS_FILE, else playerprefs.json under the data folder (GAME_DATA_DIR or ~/.local/share/game-standin).
@@ -261,14 +199,9 @@ namespace UnityEngine
 			}
 		}
 		public static void SetInt(string key, int value) { Values[key] = (long)value; Save(); }
-		public static void SetFloat(string key, float value) { Values[key] = (double)value; Save(); }
 		public static void SetString(string key, string value) { Values[key] = value; Save(); }
 		public static int GetInt(string key, int defaultValue = 0) { object v; return Values.TryGetValue(key, out v) && (v is long || v is double) ? Convert.ToInt32(v) : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { object v; return Values.TryGetValue(key, out v) && (v is long || v is double) ? Convert.ToSingle(v) : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save()
 		{
 			string dir = Path.GetDirectoryName(FilePath);

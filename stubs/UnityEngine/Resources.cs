@@ -52,11 +52,6 @@ namespace UnityEngine
 		public override string ToString() { return text; }
 	}
 
-	public sealed class ResourceRequest : AsyncOperation
-	{
-		public Object asset { get; internal set; }
-	}
-
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
@@ -89,18 +84,9 @@ namespace UnityEngine
 			if (found != null) s_cache[key] = found;
 			return found;
 		}
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-		public static ResourceRequest LoadAsync(string path, Type type)
-		{
-			var r = new ResourceRequest { asset = Load(path, type) };
-			r.Finish();
-			return r;
-		}
 
 		// the folder's view files (as GameObjects) and text files, by name
 		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
 		public static Object[] LoadAll(string path, Type type)
 		{
 			string dir = Full(path);
@@ -118,9 +104,7 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public static void UnloadAsset(Object asset) { }
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
-		public static T GetBuiltinResource<T>(string path) where T : Object { return Blank(typeof(T), Path.GetFileNameWithoutExtension(path)) as T; }
 
 		static Object Make(string path, Type type)
 		{

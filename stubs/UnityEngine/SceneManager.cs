@@ -14,11 +14,6 @@ namespace UnityEngine.SceneManagement
 		internal string m_name;
 		internal int m_index;
 		public string name { get { return m_name; } }
-		public int buildIndex { get { return m_index; } }
-		public bool isLoaded { get { return m_name != null; } }
-		public bool IsValid() { return m_name != null; }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
-		public GameObject[] GetRootGameObjects() { return Engine.LiveObjects().Where(g => g.transform.m_parent == null && !g.m_dontDestroy).ToArray(); }
 		public static bool operator ==(Scene a, Scene b) { return a.m_name == b.m_name; }
 		public static bool operator !=(Scene a, Scene b) { return a.m_name != b.m_name; }
 		public override bool Equals(object o) { return o is Scene s && s == this; }
@@ -35,12 +30,10 @@ namespace UnityEngine.SceneManagement
 		public static event Action<Scene, Scene> activeSceneChanged;
 
 		public static Scene GetActiveScene() { return s_active; }
-		public static int sceneCount { get { return s_active.m_name == null ? 0 : 1; } }
 
 		// loads at the start of the next frame, as the engine does
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { s_pending.Add((sceneName, new AsyncOperation())); }
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex.ToString()); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{

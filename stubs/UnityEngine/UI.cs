@@ -1,9 +1,7 @@
 // Stand-in for UnityEngine.UI and UnityEngine.SocialPlatforms: the few types behind the game's `using` lines (NGUI draws the game's UI).
 namespace UnityEngine.UI
 {
-	public class Graphic : Behaviour { public Color color = Color.white; public bool raycastTarget = true; }
-	public class Text : Graphic { public string text = ""; public Font font; public int fontSize = 14; }
-	public class Image : Graphic { public Sprite sprite; public float fillAmount = 1f; }
+	public class Graphic : Behaviour { }
 }
 
 namespace UnityEngine.SocialPlatforms

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public byte[] bytes { get; private set; } = new byte[0];
 		public string error { get; private set; }
 		public bool isDone { get { return m_task.IsCompleted; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { var t = new Texture2D(8, 8); t.LoadImage(bytes); return t; } }
 		public override bool keepWaiting { get { return !isDone; } }
@@ -29,6 +28,5 @@ namespace UnityEngine
 		}
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace("+", " ")); }
 	}
 }
