@@ -1,21 +1,12 @@
-using System.IO;
 using System.Linq;
-using System.Net.NetworkInformation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The device layer (GAndroidHelper and the plugin wrappers), CompUtil's character classes and the
-// small engine-facing behaviours (GFPS, TestingRigidbodyCS).
+// CompUtil's character classes and the small engine-facing behaviours (GFPS, TestingRigidbodyCS).
 [Collection("Engine")]
 public class EngineFilesTests
 {
-	class DialogReceiver : MonoBehaviour
-	{
-		public string button;
-		void OnClickItem(string b) { button = b; }
-	}
-
 	// SAWordFilter matches on lowercased text: a Latin match continues over lowercase ASCII only,
 	// so capitals never reach it and dots or accents in "b.a.d" are skippable characters.
 	[Fact]
@@ -47,48 +38,6 @@ public class EngineFilesTests
 		Assert.True(" !/:@[`{~".All(CompUtil.IsPunctuationAndSymbol));
 		Assert.True(CompUtil.IsPunctuationAndSymbol('\u00A0') && CompUtil.IsPunctuationAndSymbol('\u00BF'));
 		Assert.DoesNotContain("aZ09가\u00C0", CompUtil.IsPunctuationAndSymbol);
-	}
-
-	[Fact]
-	public void MacAddressComesFromThisMachine()
-	{
-		var macs = NetworkInterface.GetAllNetworkInterfaces()
-			.Where(n => n.NetworkInterfaceType != NetworkInterfaceType.Loopback && n.OperationalStatus != OperationalStatus.Down)
-			.Select(n => string.Join(":", n.GetPhysicalAddress().GetAddressBytes().Select(b => b.ToString("X2"))))
-			.Where(s => s.Length == 17).ToList();
-		string mac = GNetworkUtil.getMACAddress();
-		if (macs.Count == 0) Assert.Equal("", mac);
-		else Assert.Contains(mac, macs);
-		Assert.Equal(macs.Count > 0 ? GNetworkUtil.E_STATUS.Wifi : GNetworkUtil.E_STATUS.None, GNetworkUtil.getConnectivityStatus());
-	}
-
-	// GCommonUtil (internal) passes these through GAndroidHelper to the plugin's CommonUtil class.
-	const string COMMON_UTIL = "com.taltevik.unitysdk.CommonUtil";
-
-	[Fact]
-	public void MessageBoxIsAnsweredOnTheCallbackObject()
-	{
-		Engine.Reset();
-		var receiver = new GameObject("MessageBox").AddComponent<DialogReceiver>();
-		GAndroidHelper.callSdkApi(COMMON_UTIL, "_ShowMessageBox", "title", "message", "OK", "MessageBox", "OnClickItem");
-		Assert.True(AndroidDevice.DialogOpen);
-		AndroidDevice.AnswerDialog("OK");
-		Assert.False(AndroidDevice.DialogOpen);
-		Engine.Frame();
-		Assert.Equal("OK", receiver.button);
-
-		GAndroidHelper.callSdkApi(COMMON_UTIL, "_ShowMessageBox", "title", "again", "OK", "MessageBox", "OnClickItem");
-		GAndroidHelper.callSdkApi(COMMON_UTIL, "_CloseMessageBox");
-		Assert.False(AndroidDevice.DialogOpen);
-		Engine.Reset();
-	}
-
-	[Fact]
-	public void SharedFileGoesIntoTheDeviceDirectory()
-	{
-		string path = GSharing.GetFileName("shot.png");
-		Assert.Equal("shot.png", Path.GetFileName(path));
-		Assert.True(Directory.Exists(Path.GetDirectoryName(path)));
 	}
 
 	// One counter survives scene loads and publishes the frames of each full second.

@@ -270,6 +270,7 @@ sealed class FriendSocket : IDisposable
 		m_socket.ConnectAsync(new Uri("ws://127.0.0.1:" + server.SocketPort + "/ws"), CancellationToken.None).Wait();
 		new Thread(_Receive) { IsBackground = true }.Start();
 		Send("SocketLogin", new SocketLogin.Req { Nick = nick });
+		SpinWait.SpinUntil(() => server.IsOnline(Uid), 10000);
 	}
 
 	public void BefriendOnServer(GameServer server, string uid)
@@ -296,6 +297,9 @@ sealed class FriendSocket : IDisposable
 		run.RunUntil(() => null != got || null != (got = _Take<T>(action)));
 		return got;
 	}
+
+	// whether a packet of that action whose body holds the text came
+	public bool Got(string action, string body) { return m_recv.Any(p => p.Action == action && p.Body.Contains(body)); }
 
 	T _Take<T>(string action) where T : class
 	{

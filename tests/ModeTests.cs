@@ -30,18 +30,8 @@ public class ModeTests
 		}, 10);
 	}
 
-	// The killing hit on the enemy antenna (as a skill's hit calls it), then the like points it gives are
-	// brought to the own antenna.
-	static void DestroyRedAntennaAndWin(GameRun run)
-	{
-		SAObjectPlayer me = PM.myPlayer;
-		SAObjectAntenna red = ((SAMapAntenna)PM.map).antennaRed.objAntenna;
-		red.SetDamage(SAObject.E_OBJECT.Player, me.index, me.csvChar.id.value, 0, 0, 0, red.maxHP, 0, true, PH.timeStamp, false, 0);
-		run.RunUntilScreen("goWin: WIN", 15);
-	}
-
 	[Fact]
-	public void AntennaScoresOverTimeAndLikesFromItsDestroyBroughtHomeWin()
+	public void AntennaScoresOverTimeAndLikesFromItsDestroyBroughtHomeWinWhoseRewardsReachTheLobby()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -67,6 +57,21 @@ public class ModeTests
 			Assert.Equal(11, PM.GetScore(PunTeams.Team.blue));
 			Assert.Equal(0, me.likePoint);
 			Assert.Equal(SAPlayManager.E_RESULT.Win, PM.GetWinResuit());
+
+			// the room's WebRPC reports the win, the server's InGameResult brings the box and the win points
+			server::GameServerStandIn.ServerAccount account = run.Server.FindAccount(SAWeb.UID);
+			run.RunUntilScreen("uiLabelRewardBoxTime:", 10);
+			Assert.Equal(30, account.WinPoint);
+			Assert.Equal(1, account.WinCount);
+			Assert.Equal(1, account.Boxes[0].Grade);
+			Assert.True(0 < account.DailyBoxPoint);
+			Assert.Equal(30, GSingletonMono<SAUserManager>.Inst.winPoint);
+
+			run.Do("tap SAUIPlayResult.OnClickExit");
+			run.RunUntil(() => "SceneLobby" == SceneManager.GetActiveScene().name, 10);
+			run.RunUntilScreen("uiLabelFixedTime:", 10);
+			Assert.Contains("uiLabelProgress: " + account.DailyBoxPoint + "/", run.Screen());
+			Assert.NotNull(GSingletonMono<SAUserManager>.Inst.GetBoxData(0));
 		}
 	}
 
@@ -167,32 +172,6 @@ public class ModeTests
 			Assert.NotSame(first, watch.objPlayerTarget);
 			Assert.NotSame(me, watch.objPlayerTarget);
 			Assert.Contains(string.Format(Localization.Get("TEXT_WATCH_PLAYER_VIEW"), watch.objPlayerTarget.nickName), run.Screen());
-		}
-	}
-
-	[Fact]
-	public void TheResultGoesToTheServerAndItsRewardsBackToTheLobby()
-	{
-		using (GameRun run = new GameRun())
-		{
-			run.LoginToLobby();
-			run.EnterMatch(SACSVMap.E_TYPE.Antenna);
-			server::GameServerStandIn.ServerAccount account = run.Server.FindAccount(SAWeb.UID);
-			DestroyRedAntennaAndWin(run);
-
-			// the room's WebRPC reports the win, the server's InGameResult brings the box and the win points
-			run.RunUntilScreen("uiLabelRewardBoxTime:", 10);
-			Assert.Equal(30, account.WinPoint);
-			Assert.Equal(1, account.WinCount);
-			Assert.Equal(1, account.Boxes[0].Grade);
-			Assert.True(0 < account.DailyBoxPoint);
-			Assert.Equal(30, GSingletonMono<SAUserManager>.Inst.winPoint);
-
-			run.Do("tap SAUIPlayResult.OnClickExit");
-			run.RunUntil(() => "SceneLobby" == SceneManager.GetActiveScene().name, 10);
-			run.RunUntilScreen("uiLabelFixedTime:", 10);
-			Assert.Contains("uiLabelProgress: " + account.DailyBoxPoint + "/", run.Screen());
-			Assert.NotNull(GSingletonMono<SAUserManager>.Inst.GetBoxData(0));
 		}
 	}
 

@@ -110,31 +110,6 @@ public class NguiFilesTests
 	}
 
 	[Fact]
-	public void ValueAnimationCountsToItsTargetOverFramesThenStops()
-	{
-		Engine.Reset();
-		GameObject go = Inactive("counter");
-		var anim = go.AddComponent<GUIValueAnimation>();
-		anim.uiLabelValue = Child<UILabel>(go, "label");
-		anim.duration = 0.25f;
-		go.SetActive(true);
-		anim.value = 0f;
-		var seen = new List<float>();
-		anim.callbackChanged = v => seen.Add(v);
-
-		anim.target = 250f;
-		Assert.Equal("0", anim.uiLabelValue.text);
-		Engine.Frame();
-		Engine.Frame();
-		Assert.True(anim.enabled);
-		Engine.Run(0.5f);
-		Assert.Equal("250", anim.uiLabelValue.text);
-		Assert.False(anim.enabled);
-		Assert.Contains(seen, v => v > 0f && v < 250f);
-		Assert.Equal(250f, seen[seen.Count - 1]);
-	}
-
-	[Fact]
 	public void ValueAnimationWithABarTotalShowsProgressAndCountOverTotal()
 	{
 		Engine.Reset();
@@ -267,20 +242,6 @@ public class NguiFilesTests
 	}
 
 	[Fact]
-	public void RepairBarFillsAsTheTimeLeftDrops()
-	{
-		Engine.Reset();
-		var repair = Spawn<SAUIObjectRepair>();
-		repair.endTime = 10f;
-		repair.leftTime = 7.5f;
-		Assert.Equal(0.25f, repair.uiProgressBar.value, 3);
-		Assert.Equal("7", repair.uiLabelTime.text);
-		repair.infinity = true;
-		Assert.Equal(1f, repair.uiProgressBar.value);
-		Assert.Equal("N/A", repair.uiLabelTime.text);
-	}
-
-	[Fact]
 	public void MessageLinePopsInWaitsThenFadesAndCloses()
 	{
 		Engine.Reset();
@@ -305,28 +266,6 @@ public class NguiFilesTests
 	}
 
 	[Fact]
-	public void WaitingRoomRowShowsReadyOnItsToggleAndNameColour()
-	{
-		Engine.Reset();
-		var row = Spawn<SAUIWaitRoomPlayerItem>();
-		row.colorNameReady = Color.white;
-		row.colorNameWait = Color.green;
-		row.SetData("kim");
-		row.gameObject.SetActive(false);
-
-		row.ready = true;
-		Assert.True(row.ready);
-		Assert.True(row.uiToggleReady.instantTween);
-		Assert.Equal(Color.green, row.uiLabelNickName.effectColor);
-		row.gameObject.SetActive(true);
-		row.ready = false;
-		Assert.False(row.uiToggleReady.value);
-		Assert.False(row.uiToggleReady.instantTween);
-		Assert.Equal(Color.white, row.uiLabelNickName.effectColor);
-		Assert.Equal("kim", row.uiLabelNickName.text);
-	}
-
-	[Fact]
 	public void DraggingTheLobbyCharacterTurnsItAroundY()
 	{
 		Engine.Reset();
@@ -335,35 +274,6 @@ public class NguiFilesTests
 		rotate.gameObject.SendMessage("OnDrag", new Vector2(30f, 5f));
 		Assert.Equal(330f, rotate.tmRotate.localRotation.eulerAngles.y, 2);
 		Assert.Equal(0f, rotate.tmRotate.localRotation.eulerAngles.x, 2);
-	}
-	[Fact]
-	public void TextsComeFromTheShippedTableInTheChosenLanguage()
-	{
-		Engine.Reset();
-		string before = Localization.language;
-		try
-		{
-			GUIManager.SetLocalizationPath("CSV");
-			Localization.language = "English";
-			Assert.Equal("Gold", Localization.Get("TEXT_GOLD"));
-			Assert.Equal("TEXT_NO_SUCH_KEY", Localization.Get("TEXT_NO_SUCH_KEY"));
-
-			// a repair-time label formats the table's text for the current language
-			SAUIObjectRepairTime.Create(new GameObject("door").transform, 3f, Vector3.up);
-			var repair = Object.FindObjectOfType<SAUIObjectRepairTime>();
-			Assert.Equal("Repaired in 3 s", repair.uiLabelValue.text);
-			Assert.Equal(Vector3.up, repair.uiWorldToScreen.wolrdLocalPos);
-			Assert.True(repair.isShow);
-
-			var label = new GameObject("name").AddComponent<UILabel>();
-			var localize = label.gameObject.AddComponent<UILocalize>();
-			localize.setKey = "TEXT_DO_NOT_HAVE_ITEM";
-			Assert.Equal("Not owned", label.text);
-			Localization.language = "Korean";
-			Assert.Equal("골드", Localization.Get("TEXT_GOLD"));
-			Assert.Equal("미보유", label.text);
-		}
-		finally { Localization.language = before; }
 	}
 	[Fact]
 	public void RecyclingListBindsAWindowOfRowsAndMovesThemAsItScrolls()

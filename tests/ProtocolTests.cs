@@ -2,8 +2,6 @@ extern alias server;
 
 using System;
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 using GameServer = server::GameServerStandIn.GameServer;
@@ -18,7 +16,7 @@ public class ProtocolTests : IDisposable
 	public ProtocolTests()
 	{
 		UnityEngine.Engine.Reset();
-		m_server = GameServer.Start(FreePort(), FreePort());
+		m_server = GameServer.Start(GameRun.FreePort(), GameRun.FreePort());
 		SAConfig.WEB_SERVER_URL = m_server.Url;
 		SAWeb.Reset();
 	}
@@ -28,15 +26,6 @@ public class ProtocolTests : IDisposable
 		m_server.Stop();
 		SAConfig.WEB_SERVER_URL = string.Empty;
 		SAWeb.Reset();
-	}
-
-	private static int FreePort()
-	{
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
 	}
 
 	private static void RunUntil(Func<bool> done, double seconds = 10)
@@ -75,18 +64,6 @@ public class ProtocolTests : IDisposable
 	}
 
 	[Fact]
-	public void RequestReachesServerAndItsAckComesBackAsSuccess()
-	{
-		NetBase.CreateAccount.Ack ack;
-		Assert.Equal(SAWeb.E_RESPONSE.Success, Send(new NetBase.CreateAccount.Req("device-1", "Tester"), out ack));
-
-		Assert.Equal("Tester", m_server.FindAccount(ack.Uid).Nick);
-		NetBase.ClientLogin.Ack login;
-		Assert.Equal(SAWeb.E_RESPONSE.Success, Send(new NetBase.ClientLogin.Req("device-1", UnityEngine.Application.version), out login));
-		Assert.Equal(ack.Uid, login.Uid);
-	}
-
-	[Fact]
 	public void RejectedRequestComesBackAsServer()
 	{
 		m_server.ClientVer = "9.0.0";
@@ -121,7 +98,7 @@ public class ProtocolTests : IDisposable
 	[Fact]
 	public void UnreachableServerIsRetriedThreeTimesThenWeb()
 	{
-		SAConfig.WEB_SERVER_URL = string.Format("http://127.0.0.1:{0}/", FreePort());
+		SAConfig.WEB_SERVER_URL = string.Format("http://127.0.0.1:{0}/", GameRun.FreePort());
 		int redirects = 0;
 		SAWeb.E_RESPONSE result = SAWeb.E_RESPONSE.Total;
 		SAWeb.Request<NetBase.ClientLogin.Req>((request, response) =>

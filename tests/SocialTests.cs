@@ -1,12 +1,8 @@
 extern alias server;
 
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Net.WebSockets;
-using System.Text;
-using System.Threading;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
@@ -53,65 +49,15 @@ public class SocialTests
 		return Post<NetBase.CreateAccount.Ack>(run, new NetBase.CreateAccount.Req("device-" + nick, nick), null, null);
 	}
 
-	// Bob's websocket: logged in, every packet received kept in order.
-	sealed class Socket : IDisposable
-	{
-		readonly ClientWebSocket m_ws = new ClientWebSocket();
-		public readonly ConcurrentQueue<WS.WebSocketPacket> Received = new ConcurrentQueue<WS.WebSocketPacket>();
-		readonly NetBase.CreateAccount.Ack m_user;
-
-		public Socket(GameRun run, NetBase.CreateAccount.Ack user, string nick)
-		{
-			m_user = user;
-			m_ws.ConnectAsync(new Uri(string.Format("ws://127.0.0.1:{0}/ws", run.Server.SocketPort)), CancellationToken.None).Wait();
-			new Thread(_Read) { IsBackground = true }.Start();
-			Send("SocketLogin", new WS.SocketLogin.Req { Nick = nick });
-			run.RunUntil(() => run.Server.IsOnline(user.Uid));
-		}
-
-		public void Send(string action, WS.PacketReq body)
-		{
-			body.Uid = m_user.Uid;
-			body.SessionKey = m_user.SessionKey;
-			string text = JsonConvert.SerializeObject(new WS.WebSocketPacket { Action = action, Body = JsonConvert.SerializeObject(body) });
-			m_ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(text)), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
-		}
-
-		public bool Got(string action, string body)
-		{
-			foreach (WS.WebSocketPacket packet in Received)
-				if (action == packet.Action && packet.Body.Contains(body))
-					return true;
-			return false;
-		}
-
-		void _Read()
-		{
-			byte[] buffer = new byte[65536];
-			try
-			{
-				while (WebSocketState.Open == m_ws.State)
-				{
-					WebSocketReceiveResult result = m_ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
-					Received.Enqueue(JsonConvert.DeserializeObject<WS.WebSocketPacket>(Encoding.UTF8.GetString(buffer, 0, result.Count)));
-				}
-			}
-			catch (Exception) { }
-		}
-
-		public void Dispose() { m_ws.Abort(); m_ws.Dispose(); }
-	}
-
 	[Fact]
 	public void FriendsSearchRequestCancelRefuseAcceptDeleteBlockAndUnblock()
 	{
 		using (GameRun run = new GameRun())
 		{
 			ServerAccount alice = Lobby(run, "Alice");
-			NetBase.CreateAccount.Ack bobUser = NewUser(run, "Bob");
-			ServerAccount bob = run.Server.FindAccount(bobUser.Uid);
+			using FriendSocket bobSocket = new FriendSocket(run.Server, "device-Bob", "Bob");
+			ServerAccount bob = run.Server.FindAccount(bobSocket.Uid);
 			Func<NetBase.AckBase> bobAsks = () => Post<NetBase.AckBase>(run, new NetBase.FriendRequest.Req(alice.Uid), bob.Uid, bob.SessionKey);
-			using Socket bobSocket = new Socket(run, bobUser, "Bob");
 
 			run.TapLobby("SAUILobbyMenu.OnClickFriend");
 			run.Do("type SAUIFriend.uiInputSearch Alice");
@@ -216,8 +162,7 @@ public class SocialTests
 		using (GameRun run = new GameRun())
 		{
 			Lobby(run, "Alice");
-			NetBase.CreateAccount.Ack bobUser = NewUser(run, "Bob");
-			using (Socket bob = new Socket(run, bobUser, "Bob"))
+			using (FriendSocket bob = new FriendSocket(run.Server, "device-Bob", "Bob"))
 			{
 				run.Do("type SAUILobbyChat.uiInput hello everyone");
 				run.Do("tap SAUILobbyChat.OnSubmitNormal");
