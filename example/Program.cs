@@ -38,7 +38,7 @@ public static class Example
 		// GGPS: reads the location once at start; the device has none.
 		GGPS gps = new GameObject("GPS").AddComponent<GGPS>();
 		Engine.Frame();
-		Console.WriteLine("GGPS: location enabled " + Input.location.isEnabledByUser + ", latitude " + gps.locationInfo.latitude);
+		Console.WriteLine("GGPS: location enabled " + Input.location.isEnabledByUser + ", location left default " + gps.locationInfo.Equals(default(LocationInfo)));
 
 		// GSharing: the picture's path on the device, then the share sheet.
 		string file = GSharing.GetFileName("shot.png");
@@ -63,7 +63,7 @@ public static class Example
 		GameObject ball = new GameObject("Sphere1");
 		new GameObject("Test").AddComponent<TestingRigidbodyCS>();
 		Engine.Run(1.5f);
-		Console.WriteLine("TestingRigidbodyCS: Sphere1 turned " + ball.transform.eulerAngles.z + " about z, at " + ball.transform.position);
+		Console.WriteLine("TestingRigidbodyCS: Sphere1 turned " + ball.transform.rotation.eulerAngles.z + " about z, at " + ball.transform.position);
 
 		// GUIScrollViewRecycle: 100 rows shown through the rows that fit the panel.
 		GameObject list = new GameObject("List");

@@ -163,13 +163,14 @@ public class SocialTests
 		using (GameRun run = new GameRun())
 		{
 			ServerAccount alice = Lobby(run, "Alice");
-			NetBase.CreateAccount.Ack bobUser = NewUser(run, "Bob"), carolUser = NewUser(run, "Carol"), daveUser = NewUser(run, "Dave");
-			Assert.Null(Post<NetBase.AckBase>(run, new NetBase.FriendRequest.Req(alice.Uid), bobUser.Uid, bobUser.SessionKey).Err);
-			Assert.Null(Post<NetBase.AckBase>(run, new NetBase.FriendAllow.Req(bobUser.Uid), alice.Uid, alice.SessionKey).Err);
+			using FriendSocket bobSocket = new FriendSocket(run.Server, "device-Bob", "Bob");
+			NetBase.CreateAccount.Ack carolUser = NewUser(run, "Carol"), daveUser = NewUser(run, "Dave");
+			Assert.Null(Post<NetBase.AckBase>(run, new NetBase.FriendRequest.Req(alice.Uid), bobSocket.Uid, bobSocket.SessionKey).Err);
+			Assert.Null(Post<NetBase.AckBase>(run, new NetBase.FriendAllow.Req(bobSocket.Uid), alice.Uid, alice.SessionKey).Err);
 			Assert.Null(Post<NetBase.AckBase>(run, new NetBase.FriendBlock.Req(carolUser.Uid), alice.Uid, alice.SessionKey).Err);
 			lock (run.Server.Sync)
 			{
-				ServerAccount bob = run.Server.FindAccount(bobUser.Uid), carol = run.Server.FindAccount(carolUser.Uid);
+				ServerAccount bob = run.Server.FindAccount(bobSocket.Uid), carol = run.Server.FindAccount(carolUser.Uid);
 				bob.Exp = 300; bob.WinPoint = 150;
 				carol.Exp = 100; carol.WinPoint = 40;
 			}
@@ -189,7 +190,6 @@ public class SocialTests
 
 			Assert.Null(Post<NetBase.AckBase>(run, new NetBase.FriendRequest.Req(alice.Uid), daveUser.Uid, daveUser.SessionKey).Err);
 			run.RunUntilScreen("Dave님이 친구 신청을 했습니다.");
-			using Socket bobSocket = new Socket(run, bobUser, "Bob");
 			bobSocket.Send("PartyInvite", new WS.PartyInvite.Req { ReqUid = alice.Uid, MapId = 2 });
 			run.RunUntilScreen("uiLabelDesc: Bob님이 안테나 전에 초대했습니다.");
 		}
