@@ -465,9 +465,10 @@ namespace GameServerStandIn
 			if (a.Cash < cost)
 				throw new Reject("not_enough_cash");
 			a.Cash -= cost;
+			int cash = a.Cash;	// the balance after the cost: the client credits the rewards as it reveals them
 			a.Boxes[req.Slot] = new BoxInven { Tm = Date(DateTime.UtcNow) };
 			BoxRewards rewards = _MakeBoxRewards(a, E_BOX_TYPE.Normal, box.Arena, box.Grade, -1);
-			return new BoxOpenImmediately.Ack { Cash = a.Cash, Rewards = rewards };
+			return new BoxOpenImmediately.Ack { Cash = cash, Rewards = rewards };
 		}
 
 		private AckBase DailyBoxOpenRoute(DailyBoxOpen.Req req, ServerAccount a)
