@@ -126,7 +126,7 @@ public class SAUIPlayInput : GUIBase
 			// and the tweened buttons are restored to visible at full alpha.
 			for (int i = 0; i < tmSkillButton.Length; i++)
 			{
-				SAUISkillItem componentInChildren = tmSkillButton[i].GetComponentInChildren<SAUISkillItem>();
+				SAUISkillItem componentInChildren = tmSkillButton[i].GetComponentInChildren<SAUISkillItem>(true);
 				if (null != componentInChildren)
 				{
 					componentInChildren.Show(IsShow: false, E_POPUP_TYPE.Total, E_SHOW_TYPE.Hide);

@@ -93,11 +93,12 @@ public sealed class GameRun : IDisposable
 		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ScenePlayPractice", 60);
 	}
 
-	// From the lobby into a matched play scene (SACSVMap.E_TYPE Blackout: survival, Antenna: team), alone,
+	// From the lobby (or its mode select) into a matched play scene (SACSVMap.E_TYPE Blackout: survival, Antenna: team), alone,
 	// then until its start countdown is over.
 	public void EnterMatch(SACSVMap.E_TYPE mapType)
 	{
-		TapLobby("SAUILobbyMenu.OnClickModeSelect");
+		if (false == GSingletonMono<GUIManager>.Inst.Get<SAUIModeSelectTeam>().isShow)
+			TapLobby("SAUILobbyMenu.OnClickModeSelect");
 		if (SACSVMap.E_TYPE.Blackout == mapType)
 			TapLobby("SAUIModeSelectSurvival.OnClickSelect");
 		else

@@ -196,6 +196,25 @@ public class ModeTests
 		}
 	}
 
+	// Issue 16: a match played to its result and left, twice, each time back to the lobby with the HUD's 3 skills.
+	[Fact]
+	public void TwoMatchesInARowEachLeftBackToTheLobby()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.LoginToLobby();
+			for (int i = 0; i < 2; ++i)
+			{
+				run.EnterMatch(SACSVMap.E_TYPE.Antenna);
+				Assert.Contains("[SAUISkillItem#3]", run.Screen());
+				Assert.DoesNotContain("[SAUISkillItem#4]", run.Screen());
+				DestroyRedAntennaAndWin(run);
+				run.Do("tap SAUIPlayResult.OnClickExit");
+				run.RunUntil(() => "SceneLobby" == SceneManager.GetActiveScene().name, 10);
+			}
+		}
+	}
+
 	[Fact]
 	public void ADroppedPlayerRejoinsTheRunningMatch()
 	{

@@ -269,7 +269,6 @@ public static class PhotonNetwork
 			Debug.LogWarning("PhotonNetwork.LeaveRoom() failed: not in a room.");
 			return false;
 		}
-		State = ClientState.Leaving;
 		Later(() =>
 		{
 			RemoveLocalFromRoom(becomeInactive);
