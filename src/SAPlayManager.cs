@@ -585,6 +585,10 @@ public class SAPlayManager : GSingletonMono<SAPlayManager>
 
 	public void UpdateScore(PunTeams.Team team, int score)
 	{
+		if (gameOver)
+		{
+			return;
+		}
 		m_hashScore[(int)team] = GetScore(team) + score;
 		GSingletonMono<GUIManager>.Inst.Get<SAUIPlayStatus>().UpdateScore();
 	}

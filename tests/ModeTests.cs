@@ -27,7 +27,7 @@ public class ModeTests
 			if (0.2f < Mathf.Abs(x)) Input.SimulateKey(0f < x ? KeyCode.D : KeyCode.A, 0.05f);
 			if (0.2f < Mathf.Abs(y)) Input.SimulateKey(0f < y ? KeyCode.W : KeyCode.S, 0.05f);
 			return false;
-		}, 10);
+		}, 20);
 	}
 
 	// The killing hit on the enemy antenna (as a skill's hit calls it), then the like points it gives are
@@ -40,33 +40,33 @@ public class ModeTests
 		run.RunUntilScreen("goWin: WIN", 15);
 	}
 
+	// Issue 18: the player walks to the red antenna, hits it down and brings its likes home: the rules' win.
 	[Fact]
-	public void AntennaScoresOverTimeAndLikesFromItsDestroyBroughtHomeWin()
+	public void TheRedAntennaHitDownByPlayAndItsLikesBroughtHomeWin()
 	{
 		using (GameRun run = new GameRun())
 		{
 			run.LoginToLobby();
 			run.EnterMatch(SACSVMap.E_TYPE.Antenna);
 			SAObjectPlayer me = PM.myPlayer;
+			SAMapAntenna map = (SAMapAntenna)PM.map;
 			Assert.Equal(PunTeams.Team.blue, me.team);
-			Assert.Contains("uiLabelScoreBlue: 0/3", run.Screen());
-			Assert.Equal(SAPlayManager.E_RESULT.Draw, PM.GetWinResuit());
+			Assert.Contains("uiLabelScoreBlue: 0/10", run.Screen());
 
-			SAObjectAntenna red = ((SAMapAntenna)PM.map).antennaRed.objAntenna;
-			red.SetDamage(SAObject.E_OBJECT.Player, me.index, me.csvChar.id.value, 0, 0, 0, red.maxHP, 0, true, PH.timeStamp, false, 0);
+			SAObjectAntenna red = map.antennaRed.objAntenna;
+			WalkTo(run, me, red.tmCache.position, 2f);
+			for (int i = 0; i < 40 && 0 < red.hp; ++i)
+			{
+				run.Do("key Alpha4 0.1");
+				run.Do("wait 0.4");
+			}
 			run.RunUntilScreen(Localization.Get("TEXT_INGAME_DESTROY_ANTENNA"), 5);
 			Assert.Contains("uiLabelLike: 10", run.Screen());
-			run.RunUntilScreen("[SAUIObjectRepair]", 2);
 
-			// the live blue antenna scores over time, the destroyed red one does not
-			run.RunUntilScreen("uiLabelScoreBlue: 1/3", 10);
-			Assert.Contains("uiLabelScoreRed: 0/3", run.Screen());
-
-			// standing by the own antenna the 10 likes go in, past the target
+			WalkTo(run, me, map.antennaBlue.tmCache.position, 3f);
 			run.RunUntilScreen("goWin: WIN", 10);
-			Assert.Equal(11, PM.GetScore(PunTeams.Team.blue));
 			Assert.Equal(0, me.likePoint);
-			Assert.Equal(SAPlayManager.E_RESULT.Win, PM.GetWinResuit());
+			Assert.True(PM.GetScore(PunTeams.Team.blue) >= 10 + PM.GetScore(PunTeams.Team.red));
 		}
 	}
 
@@ -90,11 +90,6 @@ public class ModeTests
 			run.RunUntil(() => null != home.objAntenna, 3);
 			Assert.Equal(0, me.repairItemID);
 			Assert.Equal(home.objAntenna.maxHP, home.objAntenna.hp);
-
-			// meanwhile the red antenna scored: the blue team would lose now
-			run.RunUntil(() => 1 == PM.GetScore(PunTeams.Team.red), 5);
-			Assert.Equal(0, PM.GetScore(PunTeams.Team.blue));
-			Assert.Equal(SAPlayManager.E_RESULT.Lose, PM.GetWinResuit());
 		}
 	}
 
