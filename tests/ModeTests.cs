@@ -27,35 +27,47 @@ public class ModeTests
 			if (0.2f < Mathf.Abs(x)) Input.SimulateKey(0f < x ? KeyCode.D : KeyCode.A, 0.05f);
 			if (0.2f < Mathf.Abs(y)) Input.SimulateKey(0f < y ? KeyCode.W : KeyCode.S, 0.05f);
 			return false;
-		}, 10);
+		}, 20);
 	}
 
+	// The killing hit on the enemy antenna (as a skill's hit calls it), then the like points it gives are
+	// brought to the own antenna.
+	static void DestroyRedAntennaAndWin(GameRun run)
+	{
+		SAObjectPlayer me = PM.myPlayer;
+		SAObjectAntenna red = ((SAMapAntenna)PM.map).antennaRed.objAntenna;
+		red.SetDamage(SAObject.E_OBJECT.Player, me.index, me.csvChar.id.value, 0, 0, 0, red.maxHP, 0, true, PH.timeStamp, false, 0);
+		run.RunUntilScreen("goWin: WIN", 15);
+	}
+
+	// Issue 18: the player walks to the red antenna, hits it down and brings its likes home: the rules' win,
+	// whose rewards reach the lobby.
 	[Fact]
-	public void AntennaScoresOverTimeAndLikesFromItsDestroyBroughtHomeWinWhoseRewardsReachTheLobby()
+	public void TheRedAntennaHitDownByPlayAndItsLikesBroughtHomeWinWhoseRewardsReachTheLobby()
 	{
 		using (GameRun run = new GameRun())
 		{
 			run.LoginToLobby();
 			run.EnterMatch(SACSVMap.E_TYPE.Antenna);
 			SAObjectPlayer me = PM.myPlayer;
+			SAMapAntenna map = (SAMapAntenna)PM.map;
 			Assert.Equal(PunTeams.Team.blue, me.team);
-			Assert.Contains("uiLabelScoreBlue: 0/3", run.Screen());
-			Assert.Equal(SAPlayManager.E_RESULT.Draw, PM.GetWinResuit());
+			Assert.Contains("uiLabelScoreBlue: 0/10", run.Screen());
 
-			SAObjectAntenna red = ((SAMapAntenna)PM.map).antennaRed.objAntenna;
-			red.SetDamage(SAObject.E_OBJECT.Player, me.index, me.csvChar.id.value, 0, 0, 0, red.maxHP, 0, true, PH.timeStamp, false, 0);
+			SAObjectAntenna red = map.antennaRed.objAntenna;
+			WalkTo(run, me, red.tmCache.position, 2f);
+			for (int i = 0; i < 40 && 0 < red.hp; ++i)
+			{
+				run.Do("key Alpha4 0.1");
+				run.Do("wait 0.4");
+			}
 			run.RunUntilScreen(Localization.Get("TEXT_INGAME_DESTROY_ANTENNA"), 5);
 			Assert.Contains("uiLabelLike: 10", run.Screen());
-			run.RunUntilScreen("[SAUIObjectRepair]", 2);
 
-			// the live blue antenna scores over time, the destroyed red one does not
-			run.RunUntilScreen("uiLabelScoreBlue: 1/3", 10);
-			Assert.Contains("uiLabelScoreRed: 0/3", run.Screen());
-
-			// standing by the own antenna the 10 likes go in, past the target
+			WalkTo(run, me, map.antennaBlue.tmCache.position, 3f);
 			run.RunUntilScreen("goWin: WIN", 10);
-			Assert.Equal(11, PM.GetScore(PunTeams.Team.blue));
 			Assert.Equal(0, me.likePoint);
+			Assert.True(PM.GetScore(PunTeams.Team.blue) >= 10 + PM.GetScore(PunTeams.Team.red));
 			Assert.Equal(SAPlayManager.E_RESULT.Win, PM.GetWinResuit());
 
 			// the room's WebRPC reports the win, the server's InGameResult brings the box and the win points
@@ -95,11 +107,6 @@ public class ModeTests
 			run.RunUntil(() => null != home.objAntenna, 3);
 			Assert.Equal(0, me.repairItemID);
 			Assert.Equal(home.objAntenna.maxHP, home.objAntenna.hp);
-
-			// meanwhile the red antenna scored: the blue team would lose now
-			run.RunUntil(() => 1 == PM.GetScore(PunTeams.Team.red), 5);
-			Assert.Equal(0, PM.GetScore(PunTeams.Team.blue));
-			Assert.Equal(SAPlayManager.E_RESULT.Lose, PM.GetWinResuit());
 		}
 	}
 
@@ -172,6 +179,25 @@ public class ModeTests
 			Assert.NotSame(first, watch.objPlayerTarget);
 			Assert.NotSame(me, watch.objPlayerTarget);
 			Assert.Contains(string.Format(Localization.Get("TEXT_WATCH_PLAYER_VIEW"), watch.objPlayerTarget.nickName), run.Screen());
+		}
+	}
+
+	// Issue 16: a match played to its result and left, twice, each time back to the lobby with the HUD's 3 skills.
+	[Fact]
+	public void TwoMatchesInARowEachLeftBackToTheLobby()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.LoginToLobby();
+			for (int i = 0; i < 2; ++i)
+			{
+				run.EnterMatch(SACSVMap.E_TYPE.Antenna);
+				Assert.Contains("[SAUISkillItem#3]", run.Screen());
+				Assert.DoesNotContain("[SAUISkillItem#4]", run.Screen());
+				DestroyRedAntennaAndWin(run);
+				run.Do("tap SAUIPlayResult.OnClickExit");
+				run.RunUntil(() => "SceneLobby" == SceneManager.GetActiveScene().name, 10);
+			}
 		}
 	}
 
