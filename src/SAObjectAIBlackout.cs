@@ -33,10 +33,9 @@ public class SAObjectAIBlackout : SAObjectAI
 
     public override void Update()
     {
-        base.Update();
-
         if (null == objSrc || 0 >= objSrc.hp)
         {
+            base.Update();
             return;
         }
 
@@ -46,6 +45,8 @@ public class SAObjectAIBlackout : SAObjectAI
             m_nRoomIndex = curRoom;
             _SearchItemBox(curRoom);
         }
+
+        base.Update();
 
         if (!isUsedSkill)
         {
