@@ -163,7 +163,7 @@ public class SAPlayManager : GSingletonMono<SAPlayManager>
 				{
 					return true;
 				}
-				break;
+				return false;
 			default:
 				if (0 < csvMap.target.value && (csvMap.target.value <= GetScore(PunTeams.Team.red) || csvMap.target.value <= GetScore(PunTeams.Team.blue)))
 				{
