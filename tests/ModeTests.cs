@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 13, jobs 4, 5, 9 and 10: antenna and blackout matches, the result and its rewards, rejoin.
+// Issue 13, jobs 4, 5, 9 and 10: antenna and blackout matches, the result and its rewards, rejoin; issue 17: a full blackout room.
 [Collection("Engine")]
 public class ModeTests
 {
@@ -138,6 +138,33 @@ public class ModeTests
 			run.RunUntilScreen("uiLabelRank: " + string.Format(Localization.Get("TEXT_RANK"), 1), 5);
 			Assert.Contains(string.Format(Localization.Get("TEXT_BLACKOUT_REMAIN_USER"), 0), run.Screen());
 			Assert.Equal(1, PM.FindDeathTimestamp(me.index).rank);
+		}
+	}
+
+	[Fact]
+	public void AFullBlackoutRoomPutsEveryPlayerAndItemBoxOnTheRoomFloors()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.Server.ComputerPlayers = 5;
+			run.LoginToLobby();
+			int exceptions = 0;
+			Application.LogCallback log = (text, trace, type) => { if (LogType.Exception == type) ++exceptions; };
+			Application.logMessageReceived += log;
+			try
+			{
+				run.EnterMatch(SACSVMap.E_TYPE.Blackout);
+				SAMapBlackout map = (SAMapBlackout)PM.map;
+				Assert.Contains(string.Format(Localization.Get("TEXT_BLACKOUT_REMAIN_USER"), 6), run.Screen());
+				run.RunUntil(() => System.Array.TrueForAll(map.itemBox, b => 0 != b.itemBoxID), 5);
+				run.Do("wait 5");
+				Assert.All(PM.hashPlayer.Values, p => Assert.NotEqual(-1, map.GetRoomIndex(p.tmCache.position)));
+				Assert.Equal(0, exceptions);
+			}
+			finally
+			{
+				Application.logMessageReceived -= log;
+			}
 		}
 	}
 
