@@ -119,7 +119,7 @@ public class SAUIManagementInfo : GUIBase
 			gm.Get<SAUIManagementNamePiece>().playLevelUp = true;
 		gm.Get<SAUILevelUpFX>().Show(true, E_POPUP_TYPE.Fixed, E_SHOW_TYPE.Hide);
 
-		id = id;
+		id = id;	// the setter shows the new level in this info block
 		gm.Get<SAUIManagementName>().id = id;
 		GSingletonMono<SAItemCountManager>.Inst.updateFlags = SAItemCountManager.E_FLAG.Total;
 		gm.Get<SAUIManagementList>().UpdateInfo();
