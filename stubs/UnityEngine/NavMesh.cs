@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AI: the ground is one flat walkable plane at y = 0; paths are straight lines; an agent walks its path at its speed.
+// Stand-in for UnityEngine.AI: the ground is one flat walkable plane at y = 0 bounded by Wall-layer colliders; paths are straight lines ending short of the first wall; an agent walks its path at its speed.
 using System;
 using System.Collections.Generic;
 
@@ -36,7 +36,11 @@ namespace UnityEngine.AI
 		}
 		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
 		{
-			path.m_corners = new[] { new Vector3(sourcePosition.x, 0f, sourcePosition.z), new Vector3(targetPosition.x, 0f, targetPosition.z) };
+			Vector3 from = new Vector3(sourcePosition.x, 0f, sourcePosition.z), to = new Vector3(targetPosition.x, 0f, targetPosition.z);
+			// walls bound the baked plane: a path ends an agent's radius short of the first wall on its line
+			RaycastHit[] walls = to == from ? new RaycastHit[0] : Physics.SphereCastAll(from, 0.5f, (to - from).normalized, (to - from).magnitude, 1 << LayerMask.NameToLayer("Wall"), QueryTriggerInteraction.Ignore);
+			if (walls.Length > 0) to = from + (to - from).normalized * walls[0].distance;
+			path.m_corners = new[] { from, to };
 			path.status = NavMeshPathStatus.PathComplete;
 			return true;
 		}
