@@ -560,7 +560,7 @@ public class SAPlayManager : GSingletonMono<SAPlayManager>
 			listWeapon.Sort();
 			Random.InitState(GSingletonPun<GPhotonManager>.Inst.roomUpdateTimestamp + index);
 			int charID = listChar[Random.Range(0, listChar.Count)];
-			int weaponID = SACSVMap.E_TYPE.Blackout == csvMap.type.value ? 0 : listWeapon[Random.Range(0, listWeapon.Count)];
+			int weaponID = listWeapon[Random.Range(0, listWeapon.Count)];
 			SAObjectPlayer objPlayer = AddObjectPlayer(index, charID, 1, weaponID, 1, 0, 0, null);
 			if (null != objPlayer)
 			{
