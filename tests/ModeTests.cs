@@ -168,8 +168,10 @@ public class ModeTests
 				run.EnterMatch(SACSVMap.E_TYPE.Blackout);
 				SAMapBlackout map = (SAMapBlackout)PM.map;
 				Assert.Contains(string.Format(Localization.Get("TEXT_BLACKOUT_REMAIN_USER"), 6), run.Screen());
-				run.RunUntil(() => System.Array.TrueForAll(map.itemBox, b => 0 != b.itemBoxID), 5);
+				// each room's box placed on its floor (armed computer players may break it at once)
+				run.RunUntil(() => System.Array.TrueForAll(map.itemBox, b => Vector3.zero != b.position), 5);
 				run.Do("wait 5");
+				Assert.All(map.itemBox, b => Assert.Equal(b.index, map.GetRoomIndex(b.position)));
 				Assert.All(PM.hashPlayer.Values, p => Assert.NotEqual(-1, map.GetRoomIndex(p.tmCache.position)));
 				Assert.Equal(0, exceptions);
 			}
