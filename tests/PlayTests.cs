@@ -243,12 +243,14 @@ public class PlayTests
 		}
 	}
 
-	// Each shown bar (HP, name, rocket time, repair) stands where its object projects through the main and UI cameras.
+	// Each shown follower (HP, name, rocket time, repair, emoticon...) is its panel itself, not a blank child, and stands
+	// where its object projects through the main and UI cameras.
 	static GUIWorldToScreen[] AssertBarsOnTheirObjects()
 	{
-		GUIWorldToScreen[] bars = Array.FindAll(UnityEngine.Object.FindObjectsOfType<GUIWorldToScreen>(), w => null != w.GetComponent<GUIBase>() && null != w.target);
+		GUIWorldToScreen[] bars = Array.FindAll(UnityEngine.Object.FindObjectsOfType<GUIWorldToScreen>(), w => null != w.target);
 		foreach (GUIWorldToScreen bar in bars)
 		{
+			Assert.NotNull(bar.GetComponent<GUIBase>());
 			Vector3 v = Camera.main.WorldToViewportPoint(bar.target.position + Vector3.Scale(bar.target.lossyScale, bar.wolrdLocalPos));
 			Vector3 p = bar.transform.parent.InverseTransformPoint(GUIManager.uiCameraMain.ViewportToWorldPoint(v));
 			Assert.InRange(bar.transform.localPosition.x - p.x, -1f, 1f);
@@ -268,10 +270,14 @@ public class PlayTests
 			Wait(0.2);
 			Assert.Contains(AssertBarsOnTheirObjects(), w => w.target == me.tmCache);
 			Vector3 start = me.tmCache.position;
+			run.Do("tap SAUIPlayStatus.OnClickEmoticonList");
+			run.Do("tap SAUIPlayStatus.OnClickEmoticon Emoticon_4");
 			run.Do("key D 0.5");
 			Wait(0.7);
 			Assert.True(me.tmCache.position.x > start.x + 1f);
-			Assert.Contains(AssertBarsOnTheirObjects(), w => w.target == computer.tmCache);
+			GUIWorldToScreen[] moved = AssertBarsOnTheirObjects();
+			Assert.Contains(moved, w => w.target == computer.tmCache);
+			Assert.Contains(moved, w => w.target == me.tmCache && null != w.GetComponent<SAUIPlayEmoticon>());
 		}
 	}
 

@@ -192,6 +192,8 @@ namespace UnityEngine
 			if (t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t.ContainsGenericParameters) return null;
 			// the scene's main and UI cameras are no part of a prefab: such a field stays null for the code to find them
 			if (t == typeof(Camera) && (field == "mainCamera" || field == "uiCamera")) return null;
+			// nor is what a screen follower follows: the code sets a GUIWorldToScreen's target itself
+			if (t == typeof(Transform) && field == "target") return null;
 			// a game behaviour already above (or beside) the owner is what such a field points to
 			if (typeof(MonoBehaviour).IsAssignableFrom(t) && t.Assembly != typeof(Cloner).Assembly)
 				for (Transform p = owner.transform; p != null; p = p.m_parent)

@@ -25,7 +25,8 @@
 // `Resources/Scenes/<Scene>.json`, when present, is the scene's root object (see SceneManager).
 // On instantiation every null serialized field of the game's behaviours that holds a GameObject or Component
 // gets a blank child named after the field holding that component (array elements too; arrays keep their length);
-// a mainCamera or uiCamera field stays null (the scene's cameras, which the code finds itself).
+// a mainCamera or uiCamera field stays null (the scene's cameras, which the code finds itself), and so does a Transform
+// field named target (what a GUIWorldToScreen follows, which the code sets).
 using System;
 using System.Collections.Generic;
 using System.IO;
