@@ -72,9 +72,8 @@ public class SAObjectAIBlackout : SAObjectAI
             return false;
         }
 
-        // Only columns and rows 0 and 1 pass this check, though indexes are laid out on a 3-wide
-        // grid.
-        if (0 > x || 2 <= x) { return false; }
+        // Rooms lie on a 3-wide, 2-high grid: columns 0 to 2, rows 0 and 1.
+        if (0 > x || 3 <= x) { return false; }
         if (0 > y || 2 <= y) { return false; }
 
         int roomIndex = x + (y * 3);

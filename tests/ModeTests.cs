@@ -182,6 +182,28 @@ public class ModeTests
 		}
 	}
 
+	// Issue 29: rooms lie on a 3-wide grid, so a computer player in room 1 whose only open door leads east goes into room 2.
+	[Fact]
+	public void ABlackoutComputerPlayerGoesThroughTheOpenDoorIntoTheEastColumn()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.Server.ComputerPlayers = 1;
+			run.LoginToLobby();
+			run.EnterMatch(SACSVMap.E_TYPE.Blackout);
+			SAMapBlackout map = (SAMapBlackout)PM.map;
+			SAObjectPlayer me = PM.myPlayer, computer = PM.FindObjectPlayer(SAPlayManager.COMPUTER_PLAYER_INDEX + 1);
+			me.SendCloseRoomTime(PH.timeStamp + 500, 1, (int)SAMapBlackout.E_DIR.Left, false);
+			run.RunUntil(() => false == map.room[1].door[(int)SAMapBlackout.E_DIR.Left].isOpen, 5);
+			me.SendCloseRoomTime(PH.timeStamp + 500, 1, (int)SAMapBlackout.E_DIR.Bottom, false);
+			run.RunUntil(() => false == map.room[1].door[(int)SAMapBlackout.E_DIR.Bottom].isOpen, 5);
+			me.tmCache.position = map.respawnNone.index[3].tmPos[0].position;
+			computer.tmCache.position = map.respawnNone.index[1].tmPos[2].position;
+			computer.objectAI.state = SAObjectAI.E_STATE.Idle;
+			run.RunUntil(() => 2 == map.GetRoomIndex(computer.tmCache.position), 20);
+		}
+	}
+
 	[Fact]
 	public void AfterDeathInBlackoutWatchModeFollowsALiveRival()
 	{
