@@ -104,6 +104,7 @@ public class ModeTests
 			PM.GetItem(me.index, 1, PH.timeStamp, PH.timeStamp);
 			Assert.Equal(1, me.repairItemID);
 			run.RunUntilScreen("[SAUIObjectRepairTime]", 5);
+			run.RunUntil(() => false == run.Screen().Contains("[SAUIObjectRepairTime]"), 3);
 			run.RunUntil(() => null != home.objAntenna, 3);
 			Assert.Equal(0, me.repairItemID);
 			Assert.Equal(home.objAntenna.maxHP, home.objAntenna.hp);
