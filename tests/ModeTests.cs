@@ -194,10 +194,11 @@ public class ModeTests
 			run.EnterMatch(SACSVMap.E_TYPE.Blackout);
 			SAMapBlackout map = (SAMapBlackout)PM.map;
 			SAObjectPlayer me = PM.myPlayer, computer = PM.FindObjectPlayer(SAPlayManager.COMPUTER_PLAYER_INDEX + 1);
-			me.SendCloseRoomTime(PH.timeStamp + 500, 1, (int)SAMapBlackout.E_DIR.Left, false);
-			run.RunUntil(() => false == map.room[1].door[(int)SAMapBlackout.E_DIR.Left].isOpen, 5);
-			me.SendCloseRoomTime(PH.timeStamp + 500, 1, (int)SAMapBlackout.E_DIR.Bottom, false);
-			run.RunUntil(() => false == map.room[1].door[(int)SAMapBlackout.E_DIR.Bottom].isOpen, 5);
+			foreach (SAMapBlackout.E_DIR d in new[] { SAMapBlackout.E_DIR.Left, SAMapBlackout.E_DIR.Bottom })
+			{
+				me.SendCloseRoomTime(PH.timeStamp + 500, 1, (int)d, false);
+				run.RunUntil(() => false == map.room[1].door[(int)d].isOpen, 5);
+			}
 			me.tmCache.position = map.respawnNone.index[3].tmPos[0].position;
 			computer.tmCache.position = map.respawnNone.index[1].tmPos[2].position;
 			computer.objectAI.state = SAObjectAI.E_STATE.Idle;
