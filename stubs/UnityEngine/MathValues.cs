@@ -274,7 +274,14 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random s_rng = new System.Random();
-		public static void InitState(int seed) { s_rng = new System.Random(seed); }
+		// the seed is mixed first: System.Random's first draws from neighbouring seeds lie close together
+		public static void InitState(int seed)
+		{
+			uint h = (uint)seed;
+			h = (h ^ (h >> 16)) * 0x7FEB352Du;
+			h = (h ^ (h >> 15)) * 0x846CA68Bu;
+			s_rng = new System.Random((int)((h ^ (h >> 16)) & int.MaxValue));
+		}
 		[Obsolete] public static int seed { set { InitState(value); } }
 		public static float value { get { return (float)s_rng.NextDouble(); } }
 		public static int Range(int min, int max) { return max <= min ? min : s_rng.Next(min, max); }
