@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 13, jobs 4, 5, 9 and 10: antenna and blackout matches, the result and its rewards, rejoin; issue 17: a full blackout room.
+// Issue 13, jobs 4, 5, 9 and 10: antenna and blackout matches, the result and its rewards, rejoin; issue 17: a full blackout room; issue 32: the antenna map's walls.
 [Collection("Engine")]
 public class ModeTests
 {
@@ -108,6 +108,33 @@ public class ModeTests
 			run.RunUntil(() => null != home.objAntenna, 3);
 			Assert.Equal(0, me.repairItemID);
 			Assert.Equal(home.objAntenna.maxHP, home.objAntenna.hp);
+		}
+	}
+
+	// Issue 32: the player held toward the antenna map's west edge stops at its wall; a computer player
+	// touching the east wall walks off it again.
+	[Fact]
+	public void ThePlayerHeldTowardTheAntennaMapsEdgeStopsAtItsWall()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.Server.ComputerPlayers = 1;
+			run.LoginToLobby();
+			run.EnterMatch(SACSVMap.E_TYPE.Antenna);
+			SAObjectPlayer me = PM.myPlayer;
+			float x = Vector3.Dot(Vector3.left, SACamera.Inst.xAxis), y = Vector3.Dot(Vector3.left, SACamera.Inst.yAxis);
+			KeyCode key = Mathf.Abs(y) < Mathf.Abs(x) ? (0f < x ? KeyCode.D : KeyCode.A) : (0f < y ? KeyCode.W : KeyCode.S);
+			Input.SimulateKey(key, 5f);
+			run.Do("wait 4");
+			Vector3 held = me.tmCache.position;
+			run.Do("wait 1");
+			Assert.Equal(held, me.tmCache.position);
+			Assert.InRange(held.x, -42f, -40f);
+
+			SAObjectPlayer computer = PM.FindObjectPlayer(SAPlayManager.COMPUTER_PLAYER_INDEX + 1);
+			computer.tmCache.position = new Vector3(42f - 0.25f - 0.5f, 0f, 10f);
+			computer.objectAI.state = SAObjectAI.E_STATE.Idle;
+			run.RunUntil(() => 40f > computer.tmCache.position.x, 10);
 		}
 	}
 

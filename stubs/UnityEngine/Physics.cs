@@ -119,6 +119,8 @@ namespace UnityEngine
 			if (radius > 0) b.Expand(radius * 2f);
 			float d;
 			if (!b.IntersectRay(ray, out d) || d > maxDistance) return false;
+			// a cast that starts on the box's face and moves away from it only touches it: no hit
+			if (d == 0f && !b.IntersectRay(new Ray(ray.GetPoint(1e-3f), ray.direction), out d)) return false;
 			Vector3 p = ray.GetPoint(d);
 			Vector3 rel = p - b.center, ext = b.extents;
 			Vector3 n = Vector3.zero;
