@@ -227,7 +227,10 @@ public class ModeTests
 				run.RunUntil(() => false == map.room[1].door[(int)d].isOpen, 5);
 			}
 			me.tmCache.position = map.respawnNone.index[3].tmPos[0].position;
-			computer.tmCache.position = map.respawnNone.index[1].tmPos[2].position;
+			// a point of room 1 off its item box's slot, as the game places players (inside the box every cast hits)
+			Vector3 pos; Quaternion rot;
+			map.GetRoomRandomPos(1, out pos, out rot);
+			computer.tmCache.position = pos;
 			computer.objectAI.state = SAObjectAI.E_STATE.Idle;
 			run.RunUntil(() => 2 == map.GetRoomIndex(computer.tmCache.position), 20);
 		}
