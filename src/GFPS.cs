@@ -103,8 +103,8 @@ public class GFPS : MonoBehaviour
         // 정렬에 따른 x좌표 설정
         int nAlign = (int)algin;
         // For alignment 1 this gives half the screen minus half the text width. The result is
-        // later drawn under the scaling matrix, which scales it once more.
-        float nOffsetX = nAlign * (Screen.width / 2.0f) - nAlign * (size.x * screenRatio.x / 2.0f);
+        // converted back to GUI units, since it is drawn under the scaling matrix.
+        float nOffsetX = (nAlign * (Screen.width / 2.0f) - nAlign * (size.x * screenRatio.x / 2.0f)) / screenRatio.x;
 
         // 검은색 외각처리
         style.normal.textColor = Color.black;
