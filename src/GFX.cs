@@ -338,8 +338,8 @@ public class GFX : MonoBehaviour
         // 파티클 처리
         if (false == string.IsNullOrEmpty(stData.strPrefab))
         {
-            // Particles spawned here are not kept in m_stParticle, so ReleaseParticle does not
-            // remove them.
+            // Looping particles spawned here without an add callback are kept in m_stParticle, so
+            // ReleaseParticle removes them.
             GParticleManager.S_Data stParticle = GSingletonMono<GParticleManager>.Inst.Add(stData.strPrefab, tmParent);
             if (null != stParticle.go)
             {
@@ -350,6 +350,10 @@ public class GFX : MonoBehaviour
                 if (null != onAddParticle)
                 {
                     onAddParticle(stParticle, null);
+                }
+                else if (stData.IsLoop)
+                {
+                    m_stParticle = stParticle;
                 }
             }
         }
@@ -378,6 +382,10 @@ public class GFX : MonoBehaviour
                 if (null != onAddParticle)
                 {
                     onAddParticle(null, sound);
+                }
+                else if (stData.IsLoop)
+                {
+                    m_soundLoop = sound;
                 }
             }
 
