@@ -214,6 +214,7 @@ public class GFaceBookManager : GSingletonMono<GFaceBookManager>
 		if (result == null || !string.IsNullOrEmpty(result.Error))
 		{
 			var error = ( result == null ? "unknown error" : result.Error);
+			m_IsPublishActions = false;
 
 			if(m_onCallback != null) 
 			{
@@ -223,6 +224,7 @@ public class GFaceBookManager : GSingletonMono<GFaceBookManager>
 		}
 		else if (result.Cancelled)
 		{
+			m_IsPublishActions = false;
 			if(m_onCallback != null) 
 			{
 				m_onCallback(null, true); 
@@ -371,9 +373,9 @@ public class GFaceBookManager : GSingletonMono<GFaceBookManager>
 	void OnHideUnity(bool isGameShown)
 	{
 		// Pauses game time while the SDK dialog covers the game and resumes it when the game is
-		// hidden per the flag.
-		if(isGameShown) Time.timeScale = 0;
-		else            Time.timeScale = 1;
+		// shown again.
+		if(isGameShown) Time.timeScale = 1;
+		else            Time.timeScale = 0;
 	}
 
 	/// <summary>
