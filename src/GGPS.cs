@@ -33,12 +33,16 @@ public class GGPS : MonoBehaviour
 		{
 			Debug.Log("GGPS Time Out");
 
+			Input.location.Stop();
+
 			yield break;
 		}
 
 		if(Input.location.status == LocationServiceStatus.Failed)
 		{
 			Debug.Log("GGPS Unable to determine device location");
+
+			Input.location.Stop();
 
 			yield break;
 		}
