@@ -274,7 +274,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
                     }
                     else
                     {
-                        callbackSet(nCount - 1 - nDataIndex, guiItem);
+                        callbackSet(m_nTotalCount - 1 - nDataIndex, guiItem);
                     }
                 }
 
@@ -309,7 +309,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
                             }
                             else
                             {
-                                callbackSet(nCount - 1 - nDataIndex, guiItem);
+                                callbackSet(m_nTotalCount - 1 - nDataIndex, guiItem);
                             }
                         }
 
@@ -359,8 +359,8 @@ public class GUIScrollViewRecycle : MonoBehaviour
         {
             int nMoveCount = 0;
 
-            // Compares nIndex even for LOAD and for descending order.
-            if (nIndex >= nCount - m_nViewItemCount)
+            // Compares the computed start line, which covers LOAD and descending order.
+            if (nFirstView >= nCount - m_nViewItemCount)
             {
                 nMoveCount = nCount - m_nViewItemCount;
             }
@@ -533,7 +533,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
                 }
                 else
                 {
-                    callbackSet(m_nDataCount - 1 - m_nEnd, guiItem);
+                    callbackSet(m_nTotalCount - 1 - (m_nEnd - 1) * lineCount, guiItem);
                 }
             }
             m_listViewItem.Add(guiItem);
@@ -566,7 +566,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
                         }
                         else
                         {
-                            callbackSet(m_nDataCount - 1 - m_nEnd, guiAddItem);
+                            callbackSet(m_nTotalCount - 1 - ((m_nEnd - 1) * lineCount + i), guiAddItem);
                         }
                     }
                 }
@@ -615,7 +615,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
                 }
                 else
                 {
-                    callbackSet(m_nDataCount - m_nFirst, guiItem);
+                    callbackSet(m_nTotalCount - 1 - m_nFirst * lineCount, guiItem);
                 }
             }
 
@@ -646,7 +646,7 @@ public class GUIScrollViewRecycle : MonoBehaviour
                     }
                     else
                     {
-                        callbackSet(m_nDataCount - 1 - m_nEnd, guiAddItem);
+                        callbackSet(m_nTotalCount - 1 - (m_nFirst * lineCount + i), guiAddItem);
                     }
 				}
 
