@@ -205,12 +205,13 @@ public class SAMap : MonoBehaviour
         }
         if (0 < this.m_listBlackOutPlayer.Count)
         {
-            for (int i = 0, max = this.m_listBlackOutPlayer.Count; i < max; ++i)
+            for (int i = 0, max = this.m_listBlackOutPlayer.Count; i + 1 < max; i += 2)
             {
-                // The loop index i is passed as the respawn group and the stored value as the used
-                // point, releasing the points taken in each group before the round starts.
-                this.RemoveUseRespawnPos(i, this.m_listBlackOutPlayer[i]);
+                // Each stored pair gives the respawn group and the used point, releasing the
+                // points taken in each group before the round starts.
+                this.RemoveUseRespawnPos(this.m_listBlackOutPlayer[i], this.m_listBlackOutPlayer[i + 1]);
             }
+            this.m_listBlackOutPlayer.Clear();
         }
     }
     /// <summary>파괴.</summary>
@@ -316,8 +317,9 @@ public class SAMap : MonoBehaviour
         if (false == listUsePos.Contains(sel))
         {
             listUsePos.Add(sel);
-            // This records the point index, not the group, in the same list that the Blackout
-            // branch of GetPlayerRespawnPos fills by group index.
+            // This records the group and the point index as a pair, in the same list that the
+            // Blackout branch of GetPlayerRespawnPos fills.
+            this.m_listBlackOutPlayer.Add(subIndex);
             this.m_listBlackOutPlayer.Add(sel);
         }
         return stRespawn.index[subIndex].tmPos[sel];
@@ -396,13 +398,9 @@ public class SAMap : MonoBehaviour
                 pos = stRespawn.index[sel].tmPos[subSel].position;
                 rot = stRespawn.index[sel].tmPos[subSel].rotation;
                 
-                // The list is padded with zeros so that slot sel exists; each group keeps only its
-                // latest chosen point.
-                while (this.m_listBlackOutPlayer.Count <= sel)
-                {
-                    this.m_listBlackOutPlayer.Add(0);
-                }
-                this.m_listBlackOutPlayer[sel] = subSel;
+                // Each chosen point is recorded as a group and point pair, so every pick is kept.
+                this.m_listBlackOutPlayer.Add(sel);
+                this.m_listBlackOutPlayer.Add(subSel);
             }
                 break;
             case SACSVMap.E_TYPE.Antenna : // 안테나
