@@ -261,8 +261,11 @@ public class SAMapAntenna : SAMap
         {
             for (int i = 0; i < this.healBox.Length; ++i)
             {
-                // Unlike the other healBox loops, this one does not skip null slots.
-                this.healBox[i].CheckCreate();
+                // Like the other healBox loops, this one skips null slots.
+                if (null != this.healBox[i])
+                {
+                    this.healBox[i].CheckCreate();
+                }
             }
         }
     }
