@@ -137,9 +137,11 @@ public class SAMapObjectDefence : MonoBehaviour
         wakeTimestamp = 0;
         // objDefence is built the first time it is read here, so Awake sets up the tower at once,
         // hidden with full HP.
-        objDefence.team = team;
-        objDefence.hp = objDefence.maxHP;
-        objDefence.SetState(SAObjectDefence.E_STATE.Hide, true);
+        if (null != objDefence) {
+            objDefence.team = team;
+            objDefence.hp = objDefence.maxHP;
+            objDefence.SetState(SAObjectDefence.E_STATE.Hide, true);
+        } // if
     } // Awake
 
     void Update() {
