@@ -86,7 +86,7 @@ public class SAMapObjectPractice : MonoBehaviour {
 
 					// A point with no delay entry never releases the dummy, so delay needs at
 					// least as many entries as the points it waits at.
-					if(delay.Length > m_nSelPath && delay[m_nSelPath] <= m_fDelay) {
+					if(delay.Length > nDestPath && delay[nDestPath] <= m_fDelay) {
 						m_fDelay = 0.0f;
 
 						if(true == m_IsDirForward) {
