@@ -110,6 +110,7 @@ public class SAObjectAI : SANavMeshAgent
 	int m_nItemBoxAttackCount;
 	SAMapObjectItemBox m_objGetItemBox;
 	Coroutine m_coroutineSkill;
+	bool m_IsSkillCleared;
 	SAObject m_objTarget;
 	protected bool m_IsLock;
 	
@@ -688,8 +689,14 @@ public class SAObjectAI : SANavMeshAgent
     void _UseSkill(Vector3 dir, int skillID, int skillLevel, int costumeBuffID, SACSVSkill.E_TARGET costumeTarget, Vector3 uiPos)
 	{
         objSrc.skill.SendSkillReady(skillID, skillLevel, dir, false);
-        // Must be set before the coroutine yields; isUsedSkill reads this field.
-        m_coroutineSkill = StartCoroutine(OnUsedSkill(dir, skillID, skillLevel, costumeBuffID, costumeTarget, uiPos));
+        // isUsedSkill reads m_coroutineSkill; a coroutine that ended before StartCoroutine returned
+        // has already cleared it, so its handle is not stored.
+        m_IsSkillCleared = false;
+        Coroutine coroutine = StartCoroutine(OnUsedSkill(dir, skillID, skillLevel, costumeBuffID, costumeTarget, uiPos));
+        if (!m_IsSkillCleared)
+        {
+            m_coroutineSkill = coroutine;
+        }
     }
 
     IEnumerator OnUsedSkill(Vector3 dir, int skillID, int skillLevel, int costumeBuffID, SACSVSkill.E_TARGET costumeTarget, Vector3 uiPos)
@@ -708,6 +715,7 @@ public class SAObjectAI : SANavMeshAgent
         // Cleared before waiting on pressSkillID, so the AI can act again while the skill button
         // is still held.
         m_coroutineSkill = null;
+        m_IsSkillCleared = true;
 
         while (0 != objSrc.skill.pressSkillID)
         {
