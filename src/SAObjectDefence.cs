@@ -223,7 +223,7 @@ public class SAObjectDefence : SAObject
 
 		List< S_Index > cIndexs = JsonConvert.DeserializeObject< List< S_Index > >( jsonSearchIndex );
 		// Default aim is straight ahead at full range when there is no valid target.
-		vTargetPos = tmAttackPos[ 0 ].position + tmHead.forward * csv.attackDistance.value;
+		vTargetPos = tmAttackPos[ 0 ].position + tmHead.right * csv.attackDistance.value;
 		if( null != cIndexs && 0 < cIndexs.Count )
 		{
 			SAObject objTarget = GetIndexTarget( cIndexs[ 0 ] );
