@@ -72,6 +72,7 @@ public class SAObjectItem : SAObject
 
         if (true == this.isAniDrop)
         {
+            this.m_fTotalTime = this.animator.GetCurrentAnimatorStateInfo(0).length;
             this.m_IsDrop = false;
         }
         else
