@@ -668,7 +668,7 @@ public class SAObjectSync : GPhotonObject
             SAObjectPlayer playerInfo = GSingletonMono<SAPlayManager>.Inst.FindObjectPlayer(playerID);
             if (null != playerInfo)
             {
-                GSingletonMono<SAPlayManager>.Inst.AddDeathTimestamp(playerInfo.index, playerInfo.nickName, playerInfo.csvChar.id.value, playerInfo.csvCharLevel.level.value, playerInfo.csvWeapon.id.value, playerInfo.csvWeaponLevel.level.value, GSingletonMono<SAPlayManager>.Inst.GetCountInfo(GSingletonMono<SAPlayManager>.Inst.hashKillCount, index), deathTimestamp);
+                GSingletonMono<SAPlayManager>.Inst.AddDeathTimestamp(playerInfo.index, playerInfo.nickName, playerInfo.csvChar.id.value, playerInfo.csvCharLevel.level.value, playerInfo.csvWeapon.id.value, playerInfo.csvWeaponLevel.level.value, GSingletonMono<SAPlayManager>.Inst.GetCountInfo(GSingletonMono<SAPlayManager>.Inst.hashKillCount, playerInfo.index), deathTimestamp);
             }
         }
 
