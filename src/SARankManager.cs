@@ -126,8 +126,8 @@ public class SARankManager : GSingletonMono<SARankManager>
     }
 
     /// <summary>
-    /// Returns early, keeping the poll running, while any friend's data is missing; entries already
-    /// added are kept and skipped by _Has on later ticks.
+    /// Returns early, keeping the poll running, while any friend's data is missing until the
+    /// friend update time passes; entries already added are kept and skipped by _Has on later ticks.
     /// </summary>
     void OnInvokeFriendResponseCB()
     {
@@ -145,7 +145,7 @@ public class SARankManager : GSingletonMono<SARankManager>
                 if (_Has(m_listFriend, friendData.uid) == false)
                     m_listFriend.Add(stData);
             }
-            else
+            else if (0 <= friendLeftTime)
             {
                 return;
             }
@@ -169,8 +169,8 @@ public class SARankManager : GSingletonMono<SARankManager>
             m_callbackFriend(m_listFriend);
         }
 
-        // Cancelled only after a complete list, so polling goes on with no time limit while any
-        // friend's data never arrives.
+        // Cancelled after a complete list, or once the friend update time passes without some
+        // friend's data.
         CancelInvoke("OnInvokeFriendResponseCB");
     }
 
