@@ -18,7 +18,7 @@ public class SASceneIntro : MonoBehaviour
         {
             // Only this exact resolution is halved to 1480x720; any other size just goes full
             // screen at its native resolution.
-            if ((Screen.width == 2960 || Screen.height == 1440) == true)
+            if ((Screen.width == 2960 && Screen.height == 1440) == true)
                 Screen.SetResolution(1480, 720, true);
             else
                 Screen.fullScreen = true;
