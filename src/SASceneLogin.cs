@@ -254,12 +254,12 @@ public class SASceneLogin : MonoBehaviour
 
 	private void OnWebResponseS3CondfigCB(HTTPRequest req, HTTPResponse resp)
 	{
-		// Retries a failed fetch by spending the request's redirect count as a retry budget.
+		// Retries a failed fetch, counting retries on the request's redirect count up to its redirect limit.
 		if (req.State != HTTPRequestStates.Finished || resp.IsSuccess == false)
 		{
-			if (0 < req.RedirectCount)
+			if (req.RedirectCount < req.MaxRedirects)
 			{
-				req.RedirectCount--;
+				req.RedirectCount++;
 				req.Send();
 			}
 			return;

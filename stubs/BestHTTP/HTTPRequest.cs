@@ -23,8 +23,9 @@ namespace BestHTTP
 		public byte[] RawData { get; set; }
 		public OnRequestFinishedDelegate Callback { get; set; }
 		public HTTPRequestStates State { get; internal set; }
-		// the redirects this request may still take; the game also spends it as a retry budget
+		// the redirects taken so far, up to MaxRedirects; the game also counts its retries on it
 		public int RedirectCount { get; set; }
+		public int MaxRedirects { get; set; } = int.MaxValue;
 
 		public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
 		{
