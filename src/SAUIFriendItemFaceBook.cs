@@ -13,6 +13,7 @@ public class SAUIFriendItemFaceBook : SAUIFriendItemBase
 
 	private GFaceBookManager.User m_stUser;
 	private string m_strURL = string.Empty;
+	private string m_strSearchID = string.Empty;	// social id the answered lookup was sent for
 	public GFaceBookManager.User user
 	{
 		get { return m_stUser; }
@@ -40,7 +41,8 @@ public class SAUIFriendItemFaceBook : SAUIFriendItemBase
 			// 아직 게임에 로그인 안했을 수도 있으니 SAWeb.Request 사용하자.
 			if(string.IsNullOrEmpty(uid))
 			{
-				SAWeb.Request<NetBase.UserSearchByFB.Req>(OnWebResponseUserSearchFBCB, new NetBase.UserSearchByFB.Req(m_stUser.id));
+				string strID = m_stUser.id;
+				SAWeb.Request<NetBase.UserSearchByFB.Req>((req, resp) => { m_strSearchID = strID; OnWebResponseUserSearchFBCB(req, resp); }, new NetBase.UserSearchByFB.Req(strID));
 			}
 
 			// Runs before any lookup returns, so the button state may change again once the uid is
@@ -108,9 +110,12 @@ public class SAUIFriendItemFaceBook : SAUIFriendItemBase
 		switch(SAWeb.Response<NetBase.UserSearchByFB.Ack>(req, resp, out ack))
 		{
 		case SAWeb.E_RESPONSE.Success:
-			uid = ack.Summary.Uid;
+			if(m_strSearchID == m_stUser.id)
+			{
+				uid = ack.Summary.Uid;
+			}
 			// Caches the social id to uid mapping and the summary so later rows skip this request.
-			GSingletonMono<SAFriendManager>.Inst.AddFaceBookList(m_stUser.id, ack.Summary.Uid);
+			GSingletonMono<SAFriendManager>.Inst.AddFaceBookList(m_strSearchID, ack.Summary.Uid);
 			GSingletonMono<SAFriendManager>.Inst.AddData(ack.Summary.Uid, ack.Summary.Nick, ack.Summary.Exp, ack.Summary.WP, ack.Summary.TmAcc);
 			break;
 
