@@ -195,14 +195,13 @@ public class SAUIFriendSearch : GUIBase
 			break;
 
 		case SAWeb.E_RESPONSE.Local:
-			// On a local error the row is replaced with a fresh pooled item whose callbacks and
-			// parent are not set here.
-			m_uiItem = GSingletonMono<GUIManager>.Inst.GetPool<SAUIFriendItem>();
+			// On a local error the existing row is kept and stays hidden.
+			m_uiItem.visible = false;
 			break;
 
 		case SAWeb.E_RESPONSE.Server:
             // A server error is shown as no player found.
-            uiLocalizeNobody.value = "TEXT_FRIEND_SEARCH_NOBODY";
+            uiLocalizeNobody.setKey = "TEXT_FRIEND_SEARCH_NOBODY";
             uiLocalizeNobody.gameObject.SetActive(true);
 			break;
 
