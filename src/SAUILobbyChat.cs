@@ -426,6 +426,7 @@ public class SAUILobbyChat : GUIBase
             
 			// The message that triggers the ban is still shown and sent; only later ones are
 			// blocked.
+			SAWordFilter.TryGetFilter(ref chat);
 			AddMessage(SAWeb.UID, GSingletonMono<SAUserManager>.Inst.nickName, chat, "FFFFFF", useChatNotice);
             
             if(!string.IsNullOrEmpty(SAConfig.WEB_SERVER_URL))

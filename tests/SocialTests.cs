@@ -247,16 +247,16 @@ public class SocialTests
 			run.Do("tap SAUILobbyChat.OnSubmitNormal");
 			Assert.Contains(": **** this", run.Screen());
 
-			// the third same line (CHAT_SAME_CONV_COUNT = 3) still goes out and starts the ban
+			// the third same line (CHAT_SAME_CONV_COUNT = 3) still goes out, masked, and starts the ban
 			for (int i = 0; i < 3; ++i)
 			{
-				run.Do("type SAUILobbyChat.uiInput again");
+				run.Do("type SAUILobbyChat.uiInput fuck again");
 				run.Do("tap SAUILobbyChat.OnSubmitNormal");
 			}
 			run.Do("type SAUILobbyChat.uiInput one more");
 			run.Do("tap SAUILobbyChat.OnSubmitNormal");
 			string screen = run.Screen();
-			Assert.Equal(4, screen.Split(": again").Length);
+			Assert.Equal(4, screen.Split(": **** again").Length);
 			Assert.DoesNotContain("one more", screen);
 			Assert.Equal(3, screen.Split("초 동안 금지되었습니다.").Length);
 		}
