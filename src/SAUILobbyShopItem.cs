@@ -118,7 +118,7 @@ public class SAUILobbyShopItem : GUIBase
 			return;
 
 		// The wait popup is shown before the currency checks, so the early returns below for lack
-		// of funds leave it open.
+		// of funds close it again.
 		GSingletonMono<GUIManager>.Inst.Get<SAUIWait>().Show(true, GUIBase.E_POPUP_TYPE.Fixed, GUIBase.E_SHOW_TYPE.Hide);
 
 		if (false == String.IsNullOrEmpty(m_stCSV.product.value))
@@ -135,6 +135,7 @@ public class SAUILobbyShopItem : GUIBase
 					{
 						GSingletonMono<GUIManager>.Inst.Get<SAUIMessageBox>().SetText(
 							string.Empty, Localization.Get("TEXT_SHOP_LACK_GOLD"), SAUIMessageBox.E_BUTTON_TYPE.OK);
+						GSingletonMono<GUIManager>.Inst.Get<SAUIWait>().Show(false, GUIBase.E_POPUP_TYPE.Fixed, GUIBase.E_SHOW_TYPE.Hide);
 						return;
 					}
 				}
@@ -145,6 +146,7 @@ public class SAUILobbyShopItem : GUIBase
 					{
 						GSingletonMono<GUIManager>.Inst.Get<SAUIMessageBox>().SetText(
 							string.Empty, Localization.Get("TEXT_SHOP_LACK_CASH"), SAUIMessageBox.E_BUTTON_TYPE.OK);
+						GSingletonMono<GUIManager>.Inst.Get<SAUIWait>().Show(false, GUIBase.E_POPUP_TYPE.Fixed, GUIBase.E_SHOW_TYPE.Hide);
 						return;
 					}
 				}
@@ -229,14 +231,14 @@ public class SAUILobbyShopItem : GUIBase
                 else
                 {
                     // Non-box purchases apply only the first id and count of each reward list, and
-                    // read the lists without a null check on the list itself.
-                    if (null != ack.Rewards.Chars.Id)
+                    // skip lists that are missing or empty.
+                    if (null != ack.Rewards.Chars && null != ack.Rewards.Chars.Id && 0 < ack.Rewards.Chars.Id.Length)
                         GSingletonMono<SAUserManager>.Inst.UpdateCharPiece(ack.Rewards.Chars.Id[0], ack.Rewards.Chars.Cnt[0]);
 
-                    if (null != ack.Rewards.Costumes.Id)
+                    if (null != ack.Rewards.Costumes && null != ack.Rewards.Costumes.Id && 0 < ack.Rewards.Costumes.Id.Length)
                         GSingletonMono<SAUserManager>.Inst.UpdateCostumePiece(ack.Rewards.Costumes.Id[0], ack.Rewards.Costumes.Cnt[0]);
 
-                    if (null != ack.Rewards.Weapons.Id)
+                    if (null != ack.Rewards.Weapons && null != ack.Rewards.Weapons.Id && 0 < ack.Rewards.Weapons.Id.Length)
                         GSingletonMono<SAUserManager>.Inst.UpdateWeaponPiece(ack.Rewards.Weapons.Id[0], ack.Rewards.Weapons.Cnt[0]);
 
                     GSingletonMono<SAUserManager>.Inst.gold = ack.Gold;

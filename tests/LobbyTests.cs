@@ -167,7 +167,7 @@ public class LobbyTests
 		using (GameRun run = new GameRun())
 		{
 			Login(run);
-			Relogin(run, a => { a.Gold = 299; a.Goods[2] = new List<int> { (int)E_ITEM.Weapon, 1003, 0 }; });
+			Relogin(run, a => { a.Gold = 299; a.Cash = 9; a.Goods[2] = new List<int> { (int)E_ITEM.Weapon, 1003, 0 }; });
 			Tap(run, "SAUILobbyMenu.OnClickShop");
 			run.Do("tap SAUILobbyShopPieceItem#2.OnClickBuy");
 			run.RunUntilScreen("골드가 부족합니다.");
@@ -175,6 +175,14 @@ public class LobbyTests
 			Assert.Equal(299, Account(run).Gold);
 			Assert.False(Account(run).Weapons.ContainsKey(1003));
 			AssertAgrees(run);
+
+			// gold for gems that are short: the message, and the wait popup closed again
+			run.Do("tap SAUILobbyShop.OnClickTabGold");
+			run.RunUntilScreen("보석으로 골드를 삽니다.");
+			UI<SAUILobbyShop>().GetComponentsInChildren<SAUILobbyShopItem>(true).First(x => 31 == x.csv.id.value).OnClickBuy();
+			run.RunUntilScreen("보석이 부족합니다.");
+			Assert.False(UI<SAUIWait>().isShow);
+			Assert.Equal(9, Account(run).Cash);
 		}
 	}
 
