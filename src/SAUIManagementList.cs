@@ -39,6 +39,7 @@ public class SAUIManagementList : GUIBase
             if (m_eType != value)
             {
                 m_eType = value;
+                m_nSelectID = -1;
                 switch (value)
                 {
                     case SACSVArenaUnlock.E_TYPE.Character:
@@ -215,7 +216,7 @@ public class SAUIManagementList : GUIBase
                             GSingletonMono<GUIManager>.Inst.Get<SAUIManagementInfo>().id = value;
                             GSingletonMono<GUIManager>.Inst.Get<SAUIManagementName>().id = value;
                             //
-                            if (0 < GSingletonMono<SAUserManager>.Inst.GetCostumeLevel(value))
+                            if (value == 0 || 0 < GSingletonMono<SAUserManager>.Inst.GetCostumeLevel(value))
                             {
                                 GSingletonMono<SAUserManager>.Inst.SetSelectCostume(selectCharID, value);
                             }
