@@ -108,6 +108,7 @@ public class SAUIManagementNamePiece : SAUIManagementName
 			{
 				tweenScalePieceAmount.enabled = false;
 				uiValueAniAmount.enabled = false;
+				_ReleaseSound();
 			}
 		}
 	}
@@ -143,6 +144,7 @@ public class SAUIManagementNamePiece : SAUIManagementName
 		{
 			uiValueAniAmount.enabled = false;
             tweenScalePieceAmount.enabled = false;
+			_ReleaseSound();
 		}
 
 
