@@ -120,9 +120,9 @@ public class SAUIOpenBoxSelect : GUIBase
         if( this.selectIndex == -1 )
             return;
 
-        // selectIndex indexes both the item list and the data arrays, which holds only while no
-        // entries were skipped as empty.
-        SAWeb.Request<NetBase.RewardSelect.Req>( SAWeb.OnWebResponseCB, new NetBase.RewardSelect.Req( (int)m_stData.type.value, m_stData.id[this.selectIndex].value, m_stData.amount[this.selectIndex].value ) );
+        // selectIndex indexes the item list, whose items keep the id and amount they show, since
+        // empty entries of the data arrays were skipped.
+        SAWeb.Request<NetBase.RewardSelect.Req>( SAWeb.OnWebResponseCB, new NetBase.RewardSelect.Req( (int)m_stData.type.value, m_listItem[this.selectIndex].id, m_listItem[this.selectIndex].amount ) );
 		this.Show( false, E_POPUP_TYPE.Total, E_SHOW_TYPE.Hide );
 	}
 	#endregion
