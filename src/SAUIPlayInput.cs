@@ -710,6 +710,7 @@ public class SAUIPlayInput : GUIBase
 		}
 		// This runs on both the success and failure paths. It clears the selection and enables all
 		// buttons again.
+		yield return null;
 		m_uiPlayDPadSelect = null;
 		_EnabledActionButton(null, enabled: true);
 		m_coroutineSkill = null;
