@@ -139,7 +139,7 @@ public class SAUIPlayMinimap : GUIBase
 		// When every sprite is in use this returns null and the extra player gets no marker.
 		for (int i = 0; i < uiSpritePlayer.Length; i++)
 		{
-			if (uiSpritePlayer[i].gameObject.activeSelf == false)
+			if (uiSpritePlayer[i].gameObject.activeSelf == false && m_hashPlayer.ContainsValue(uiSpritePlayer[i]) == false)
 			{
 				uiSpritePlayer[i].gameObject.SetActive(true);
 				return uiSpritePlayer[i];
