@@ -234,7 +234,10 @@ public class SAUIPlayResultBattleSchool : GUIBase
 
             uiGrid.Reposition();
 
-            GUIManager.SetScrollViewPosRect(uiScrollView, m_uiMyItem.tmCache, m_uiMyItem.bounds, 10000.0f);
+            if (null != m_uiMyItem)
+            {
+                GUIManager.SetScrollViewPosRect(uiScrollView, m_uiMyItem.tmCache, m_uiMyItem.bounds, 10000.0f);
+            }
 
             m_nDeathTimeCount = GSingletonMono<SAPlayManager>.Inst.deathTimeCount;
         }
@@ -254,7 +257,7 @@ public class SAUIPlayResultBattleSchool : GUIBase
             // 일일 골드 보상 획득량
             GSingletonMono<GUIManager>.Inst.Get<SAUIDailyGoldReward>().aniAmount = GSingletonMono<SAUserManager>.Inst.dailyGoldReward - nOldDailyGold;
 
-            if (0 < m_recvData.Gold)
+            if (0 < m_recvData.Gold && null != m_uiMyItem)
             {
                 m_uiGetItemFX = GSingletonMono<GUIManager>.Inst.GetPool<SAUIGetItemFX>(E_SHOW_TYPE.Default);
                 m_uiGetItemFX.prefab = "Prefabs/Item/item_gold";
