@@ -39,11 +39,10 @@ public class SAUIPlayWeaponChange : GUIBase
 
             for(int ii = 0; uiTexutreIcon.Length > ii; ++ii)
             {
-                if(0 < listKey.Count)
+                if(0 < listKey.Count && null != GSingletonMono<SAPlayManager>.Inst.objPlayerTarget)
                 {
                     // The seed mixes the room timestamp, player index, change count and slot, so
-                    // every client with the same values draws the same weapons. Requires
-                    // objPlayerTarget to be set.
+                    // every client with the same values draws the same weapons.
                     int nSeed       = GSingletonPun<GPhotonManager>.Inst.roomUpdateTimestamp + GSingletonMono<SAPlayManager>.Inst.objPlayerTarget.index * 10000 + GSingletonMono<SAPlayManager>.Inst.objPlayerTarget.weaponChangeSeed * 10 + ii;
                     // Resets Unity's global random state, which also affects any later Random
                     // calls elsewhere.
