@@ -188,6 +188,8 @@ public class SAUIPopupMatchSettingEnter : GUIBase
 			if (SASceneLoading.isAllPlayerReadyComplete || 0.0f >= GSingletonMono<GUIManager>.Inst.Get<SAUIWaitRoomInfo>().leftTime)
 				GSingletonPun<GPhotonManager>.Inst.LoadLevel("SceneLoading");		
 
+        // Wait one frame so the caller has stored the handle before it is cleared.
+        yield return null;
         m_coroutineReJoin = null;
 	}
 }
