@@ -105,9 +105,8 @@ public class SAUITeamWait : GUIBase
     {
         for (int i = 0, count = m_listTeam.Count; i < count; ++i)
         {
-            // Returns the first slot that is inviting; the uid argument does not take part in the
-            // match.
-            if (m_listTeam[i].state == SAUITeamMakeItem.E_STATE.Inviting)
+            // Returns the inviting slot whose uid matches the argument.
+            if (m_listTeam[i].state == SAUITeamMakeItem.E_STATE.Inviting && m_listTeam[i].uid == uid)
             {
                 return m_listTeam[i];
             }
