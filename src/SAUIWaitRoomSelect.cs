@@ -335,9 +335,10 @@ public class SAUIWaitRoomSelect : GUIBase
 
 			// 목소리
 			SACSVCharacterVoice.S_Data csvCharacterVoice = SACSVManager.Inst.characterVoice.GetData(charID);
-			// This indexes selectChar with no length check, so a character whose voice row has no
-			// select lines will throw here.
-			string sndName = csvCharacterVoice.selectChar[UnityEngine.Random.Range(0, csvCharacterVoice.selectChar.Length)].value;
+			// A character whose voice row has no select lines gets no line here.
+			string sndName = null;
+			if (0 < csvCharacterVoice.selectChar.Length)
+				sndName = csvCharacterVoice.selectChar[UnityEngine.Random.Range(0, csvCharacterVoice.selectChar.Length)].value;
 
 			SACSVMap.S_Data _csvMap = SAPlayManager.Inst.csvMap;
 			switch (_csvMap.type.value)
