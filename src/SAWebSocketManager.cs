@@ -326,9 +326,12 @@ public class SAWebSocketManager : GSingletonMono<SAWebSocketManager>
 		}
 		else
 		{
-			// Any error other than a remote stream close resets the count to 1, so a fresh run of
-			// ten attempts begins.
-			m_nReconnectCount	= 1;
+			// Any error other than a remote stream close starts the count at 1 if no run of
+			// attempts is in progress; otherwise the running count is kept.
+			if(0 == m_nReconnectCount)
+			{
+				m_nReconnectCount	= 1;
+			}
 			_Reconnect();
 		}
 	}
