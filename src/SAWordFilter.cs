@@ -211,6 +211,7 @@ static public class SAWordFilter
 		int		nCurr         = 0;
         char    chAmbiguous   = '\0';
         bool    isException   = false;
+        bool    isPathException = false;
         bool    isHangul      = false;
 
 		Node ndCurr   = m_ndRoot;
@@ -280,12 +281,13 @@ static public class SAWordFilter
 
                 if (ndCurr.isException)
                 {
-                    isException = true;
+                    isPathException = true;
                 }
 
                 if (ndCurr.isLeaf)
                 {
                     isAmbiguous = isHangul;
+                    isException = isPathException;
                     // The length covers skipped characters up to and including this leaf, so the
                     // caller masks the whole span.
                     nLength = nCurr + 1;
@@ -296,8 +298,8 @@ static public class SAWordFilter
             }
 		}
 
-        // Any exception node on the path makes the whole match an exception, returned as a
-        // negative length.
+        // An exception node on the path up to the longest leaf makes the match an exception,
+        // returned as a negative length.
         return isException ? -nLength : nLength;
 	}
 

@@ -176,6 +176,11 @@ public class CsvTests
 		Assert.True(SAWordFilter.TryGetFilter(ref text));
 		Assert.Equal("oh ****!", text);
 
+		// a banned word stays masked when the next word begins like the rest of an exception ("shitake")
+		text = "shit apple";
+		Assert.True(SAWordFilter.TryGetFilter(ref text));
+		Assert.Equal("**** apple", text);
+
 		text = "시발점에서 만나";
 		Assert.False(SAWordFilter.TryGetFilter(ref text));
 		Assert.Equal("시발점에서 만나", text);
