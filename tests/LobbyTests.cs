@@ -9,7 +9,7 @@ using Xunit;
 using GameServer = server::GameServerStandIn.GameServer;
 using ServerAccount = server::GameServerStandIn.ServerAccount;
 
-// The lobby's jobs (issue 11: menus, shop, reward boxes, mail, characters, arena grades), from the
+// The lobby's jobs (menus, shop, reward boxes, mail, characters, arena grades), from the
 // lobby reached by login, against the server stand-in.
 [Collection("Engine")]
 public class LobbyTests

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 13, jobs 4, 5, 9 and 10: antenna and blackout matches, the result and its rewards, rejoin; issue 17: a full blackout room; issue 32: the antenna map's walls.
+// Antenna and blackout matches, the result and its rewards, rejoin, a full blackout room and the antenna map's walls.
 [Collection("Engine")]
 public class ModeTests
 {
@@ -40,7 +40,7 @@ public class ModeTests
 		run.RunUntilScreen("goWin: WIN", 15);
 	}
 
-	// Issue 18: the player walks to the red antenna, hits it down and brings its likes home: the rules' win,
+	// The player walks to the red antenna, hits it down and brings its likes home: the rules' win,
 	// whose rewards reach the lobby.
 	[Fact]
 	public void TheRedAntennaHitDownByPlayAndItsLikesBroughtHomeWinWhoseRewardsReachTheLobby()
@@ -111,7 +111,7 @@ public class ModeTests
 		}
 	}
 
-	// Issue 32: the player held toward the antenna map's west edge stops at its wall; a computer player
+	// The player held toward the antenna map's west edge stops at its wall; a computer player
 	// touching the east wall walks off it again.
 	[Fact]
 	public void ThePlayerHeldTowardTheAntennaMapsEdgeStopsAtItsWall()
@@ -210,7 +210,7 @@ public class ModeTests
 		}
 	}
 
-	// Issue 29: rooms lie on a 3-wide grid, so a computer player in room 1 whose only open door leads east goes into room 2.
+	// Rooms lie on a 3-wide grid, so a computer player in room 1 whose only open door leads east goes into room 2.
 	[Fact]
 	public void ABlackoutComputerPlayerGoesThroughTheOpenDoorIntoTheEastColumn()
 	{
@@ -265,7 +265,7 @@ public class ModeTests
 		}
 	}
 
-	// Issue 16: a match played to its result and left, twice, each time back to the lobby with the HUD's 3 skills.
+	// A match played to its result and left, twice, each time back to the lobby with the HUD's 3 skills.
 	[Fact]
 	public void TwoMatchesInARowEachLeftBackToTheLobby()
 	{

@@ -4,7 +4,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Playing a practice match (issue 13): moving, attacking, items, the tutorial, AI, emoticons and the HUD.
+// Playing a practice match: moving, attacking, items, the tutorial, AI, emoticons and the HUD.
 [Collection("Engine")]
 public class PlayTests
 {

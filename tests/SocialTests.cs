@@ -156,7 +156,7 @@ public class SocialTests
 		}
 	}
 
-	// Issue 19: the friend list carries uids only; after logging in again each user's record comes from the server.
+	// The friend list carries uids only; after logging in again each user's record comes from the server.
 	[Fact]
 	public void FriendsShowNameLevelAndPointsAfterLoggingInAgain()
 	{
