@@ -13,7 +13,6 @@ public class SAUIFriendItemFaceBook : SAUIFriendItemBase
 
 	private GFaceBookManager.User m_stUser;
 	private string m_strURL = string.Empty;
-	private string m_strSearchID = string.Empty;	// social id the answered lookup was sent for
 	public GFaceBookManager.User user
 	{
 		get { return m_stUser; }
@@ -42,7 +41,7 @@ public class SAUIFriendItemFaceBook : SAUIFriendItemBase
 			if(string.IsNullOrEmpty(uid))
 			{
 				string strID = m_stUser.id;
-				SAWeb.Request<NetBase.UserSearchByFB.Req>((req, resp) => { m_strSearchID = strID; OnWebResponseUserSearchFBCB(req, resp); }, new NetBase.UserSearchByFB.Req(strID));
+				SAWeb.Request<NetBase.UserSearchByFB.Req>((req, resp) => OnWebResponseUserSearchFBCB(req, resp, strID), new NetBase.UserSearchByFB.Req(strID));
 			}
 
 			// Runs before any lookup returns, so the button state may change again once the uid is
@@ -104,18 +103,18 @@ public class SAUIFriendItemFaceBook : SAUIFriendItemBase
 	}
 
 	//! 페이스북 유저검색 응답		( FB -> UID )
-	private void OnWebResponseUserSearchFBCB(HTTPRequest req, HTTPResponse resp)
+	private void OnWebResponseUserSearchFBCB(HTTPRequest req, HTTPResponse resp, string strID)
 	{
 		NetBase.UserSearchByFB.Ack ack;
 		switch(SAWeb.Response<NetBase.UserSearchByFB.Ack>(req, resp, out ack))
 		{
 		case SAWeb.E_RESPONSE.Success:
-			if(m_strSearchID == m_stUser.id)
+			if(strID == m_stUser.id)
 			{
 				uid = ack.Summary.Uid;
 			}
 			// Caches the social id to uid mapping and the summary so later rows skip this request.
-			GSingletonMono<SAFriendManager>.Inst.AddFaceBookList(m_strSearchID, ack.Summary.Uid);
+			GSingletonMono<SAFriendManager>.Inst.AddFaceBookList(strID, ack.Summary.Uid);
 			GSingletonMono<SAFriendManager>.Inst.AddData(ack.Summary.Uid, ack.Summary.Nick, ack.Summary.Exp, ack.Summary.WP, ack.Summary.TmAcc);
 			break;
 

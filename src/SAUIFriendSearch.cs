@@ -195,8 +195,7 @@ public class SAUIFriendSearch : GUIBase
 			break;
 
 		case SAWeb.E_RESPONSE.Local:
-			// On a local error the existing row is kept and stays hidden.
-			m_uiItem.visible = false;
+			// On a local error the existing row is kept, hidden since the request went out.
 			break;
 
 		case SAWeb.E_RESPONSE.Server:
