@@ -112,18 +112,19 @@ public class SASummonManager
         SACSVSummon.S_Data csvData = GSingleton<SACSVManager>.Inst.summon.GetData(id);
 
         // Enforces maxCount per sender. With maxCount 2 and two existing summons, the first one
-        // found is removed and the break ends the scan.
+        // found is removed and the break ends the scan. The summon's own index is not counted, so
+        // a sync that refreshes it in place removes nothing.
         if (0 < csvData.maxCount.value)
         {
             m_listDelete.Clear();
             foreach (KeyValuePair<int, SAObjectSummon> param in m_hashData)
             {
-                if (param.Value.senderIndex == senderID)
+                if (param.Value.senderIndex == senderID && param.Key != index)
                 {
+                    m_listDelete.Add(param.Key);
                     // Remove changes m_hashData during the foreach, so the break must come
                     // straight after it, or the next loop step throws.
-                    if ((csvData.maxCount.value - 1) < m_listDelete.Count) { Remove(m_listDelete[0]); break; }
-                    m_listDelete.Add(param.Key);
+                    if (csvData.maxCount.value <= m_listDelete.Count) { Remove(m_listDelete[0]); break; }
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -117,6 +118,13 @@ public class PlayTests
 			run.RunUntil(() => me.buff.Has(SACSVBuff.E_TYPE.Heal), 2);
 			Assert.Equal(0, me.skillSlot.sp);
 			run.RunUntilScreen("uiLabelBuff: " + Localization.Get("TEXT_BUFF_DESC_2"), 3);
+
+			// a third bomb (max_count 2) takes the place of the sender's first
+			int first = PM.summon.Add(me.type, me.index, 1, me.tmCache.position, me.tmCache.rotation, me.id, 4, 0).index;
+			PM.summon.Add(me.type, me.index, 1, me.tmCache.position, me.tmCache.rotation, me.id, 4, 0);
+			PM.summon.Add(me.type, me.index, 1, me.tmCache.position, me.tmCache.rotation, me.id, 4, 0);
+			Assert.Equal(2, PM.summon.hashData.Values.Count(s => s.senderIndex == me.index));
+			Assert.False(PM.summon.hashData.ContainsKey(first));
 		}
 	}
 
