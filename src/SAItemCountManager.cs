@@ -155,11 +155,11 @@ public sealed class SAItemCountManager : GSingletonMono<SAItemCountManager>
 																				int costumeID = listCostumeID[i];
 																				int costumeLevel = GSingletonMono<SAUserManager>.Inst.GetCostumeLevel(costumeID);
 																				int maxCostumeLevel = GSingleton<SACSVManager>.Inst.costumeLevel.GetMaxLevel(costumeID);
-																				// The piece check here compares against the level 0
-																				// cost, whatever the current level is.
+																				// The piece check compares against the cost listed at
+																				// the costume's current level.
 																				if(0 <= costumeLevel // 코스튬이 잠김
 																				&& costumeLevel < maxCostumeLevel // 현제 레벨이 최대 레벨이 아님
-																				&& GSingletonMono<SAUserManager>.Inst.GetCostumePieceAmount(costumeID) >= GSingleton<SACSVManager>.Inst.costumeLevel.GetData(costumeID, 0).pieceAmount.value)
+																				&& GSingletonMono<SAUserManager>.Inst.GetCostumePieceAmount(costumeID) >= GSingleton<SACSVManager>.Inst.costumeLevel.GetData(costumeID, costumeLevel).pieceAmount.value)
 																				{
 																					++count;
 																				}

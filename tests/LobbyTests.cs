@@ -326,10 +326,12 @@ public class LobbyTests
 			Action<ServerAccount> owned = a =>
 			{
 				a.Chars[2] = new Inven { Lv = 1, Cnt = 10 };
-				a.Costumes[201] = new Inven { Lv = 1 };
+				a.Costumes[201] = new Inven { Lv = 1, Cnt = 15 };
 				a.Weapons[1002] = new Inven { Lv = 1, Cnt = 3 };
 			};
 			Relogin(run, owned);
+			// the creator badge counts what can level up: the ninja (10 of 10), not the costume (15 of 20 at Lv.1)
+			Assert.Contains("uiLabelCreatorNoticeCount: 1\n", run.Screen());
 			Tap(run, "SAUILobbyMenu.OnClickCharacter");
 			Assert.Contains("uiLabelName: 거인\n    uiLabelLevel: 미보유", run.Screen());
 			run.Do("tap SAUICardItemPiece#2.OnClickSelect");
