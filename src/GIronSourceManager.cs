@@ -154,9 +154,7 @@ public class GIronSourceManager : GSingletonMono<GIronSourceManager>
 		// it's supported by all networks you included in your build. 
 		Debug.LogFormat( "RewardedVideoAdClickedEventCB name={0}", ssp.getRewardName());
 
-		// A click is reported as a failure with amount 0, so a caller may get this before or after
-		// the reward call for the same video.
-		if(this.callbackEnd != null) this.callbackEnd(true, ssp.getRewardName(), 0);
+		// A click is no outcome of the video: the caller hears only of its reward or its failure.
 	}
 
 	#endregion
@@ -201,9 +199,8 @@ public class GIronSourceManager : GSingletonMono<GIronSourceManager>
 	{
 		Debug.LogFormat("InterstitialAdLoadFailedEvent code={0}, msg={1}", error.getCode(), error.getDescription());
 
-		// Load failures also go to callbackEnd, so a caller still set from a previous show may be
-		// told of a later failed load.
-		if(this.callbackEnd != null) this.callbackEnd(true, error.getDescription(), error.getCode());
+		// A failed load is no outcome of a show, so callbackEnd, still set from an earlier show,
+		// is not told of it; ShowInterstitial reports an interstitial that is not loaded.
 	}
 
 	void InterstitialAdShowSucceededEvent() 
